@@ -1,0 +1,22 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Lazily created singleton on its own GameObject.
+/// </summary>
+public class AppleGameCenter : GameCenterBase
+{
+	private static AppleGameCenter instance;
+
+	public static AppleGameCenter Instance
+	{
+		get
+		{
+			if(instance == null)
+			{
+				instance = new GameObject("AppleGameCenter").AddComponent<AppleGameCenter>();
+			}
+			return instance;
+		}
+	}
+}
