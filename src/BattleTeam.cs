@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using FC;
 using FC.UI;
 using Newtonsoft.Json.Linq;
-using DG.Tweening;
 
 public class BattleTeam : UIDataLink
 {

@@ -6,7 +6,6 @@ using FC.UI;
 using FC.DS;
 using FC.Scene;
 using Newtonsoft.Json.Linq;
-using DG.Tweening;
 
 
 public class BattleVersusController : UIDataLink

@@ -1,7 +1,6 @@
 using UnityEngine;
 using FC;
 using FC.UI;
-using FC.Data;
 using FC.State;
 
 /// <summary>

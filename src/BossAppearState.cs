@@ -1,6 +1,5 @@
 using FC;
 using FC.DS;
-using FC.Data;
 using FC.UI;
 using FC.State;
 using FC.Net;

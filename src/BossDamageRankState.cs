@@ -2,7 +2,6 @@ using UnityEngine;
 using Newtonsoft.Json.Linq;
 using FC;
 using FC.UI;
-using FC.Data;
 using FC.Net;
 using FC.DS;
 using FC.State;

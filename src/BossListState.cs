@@ -4,6 +4,7 @@ using FC.UI;
 using FC.DS;
 using FC.State;
 using Newtonsoft.Json.Linq;
+using View;
 using Debug = FC.Debug;
 
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using FC.DP;
 using System.Collections.Generic;
 
 using FC.DS;

@@ -1,23 +1,23 @@
 using UnityEngine;
-using ZENLANIX.Net;
-using ZENLANIX.UI;
+using FC.Net;
+using FC.UI;
 using Newtonsoft.Json.Linq;
-using ZENLANIX.DS;
-using ZENLANIX.State;
+using FC.DS;
+using FC.State;
 
 /// <summary>
 /// Dialog listing city event rankings for players or guilds; it sits over the previous screen
 /// without hiding it.
 /// </summary>
-public class CityEventRankDialogState : ZENLANIX.State.GameState 
+public class CityEventRankDialogState : FC.State.GameState 
 { 
     public override string id { get { return StateName; } }
     public override bool HidePrevious { get { return false; } }
     public static string StateName = "cityevent_rankdialog";
     public bool guildMode { get { return mIsGuildMode; } }
 
-    private ZENLANIX.UI.UIGrid mRankRoot;
-    private ZENLANIX.UI.UINode mSelfRoot;
+    private FC.UI.UIGrid mRankRoot;
+    private FC.UI.UINode mSelfRoot;
     private string mAreaId;
     private bool mIsGuildMode = false;
     private UIButtonSliced mNormalTab;

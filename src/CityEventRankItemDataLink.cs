@@ -1,6 +1,6 @@
 using UnityEngine;
-using ZENLANIX.DS;
-using ZENLANIX.UI;
+using FC.DS;
+using FC.UI;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
@@ -15,7 +15,7 @@ public class CityEventRankItemDataLink : UIDataLink
     UILabel mPointValue;
     UINode mViewBtn;
     private int mUid;
-    private ZENLANIX.UI.UITexture mCoin;
+    private FC.UI.UITexture mCoin;
     private int mScoreId;
     private CityEventRankDialogState mParent;
 
@@ -54,7 +54,7 @@ public class CityEventRankItemDataLink : UIDataLink
         temp = go.GetUINode("MightValue");
         mPointValue = temp as UILabel;
         temp = go.GetUINode("IconResource");
-        mCoin = temp as ZENLANIX.UI.UITexture;
+        mCoin = temp as FC.UI.UITexture;
         mViewBtn = go.GetUINode("VewPlayer");
         UIEventListener.Get(mViewBtn.gameObject).onClick = OnViewPlayer;
     }

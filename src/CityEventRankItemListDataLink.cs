@@ -1,6 +1,6 @@
 using UnityEngine;
-using ZENLANIX.DS;
-using ZENLANIX.UI;
+using FC.DS;
+using FC.UI;
 using Newtonsoft.Json.Linq;
 
 /// <summary>

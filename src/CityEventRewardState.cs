@@ -1,12 +1,12 @@
 using UnityEngine;
-using ZENLANIX.Net;
-using ZENLANIX.UI;
+using FC.Net;
+using FC.UI;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// Reward tier dialog for a city event, with player and guild tabs that share one data store.
 /// </summary>
-public class CityEventRewardState : ZENLANIX.State.GameState 
+public class CityEventRewardState : FC.State.GameState 
 { 
     public override string id { get { return StateName; } }
     public override bool HidePrevious { get { return false; } }

@@ -5,12 +5,8 @@ using FC;
 using FC.DS;
 using FC.UI;
 using Newtonsoft.Json.Linq;
-using FC.Facility;
-using FC.SmartResource;
 
-using FC.NewResource;
 
-using FC.Equip;
 
 
 /// <summary>

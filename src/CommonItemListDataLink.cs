@@ -4,7 +4,6 @@ using FC.DS;
 using FC;
 using FC.UI;
 using Newtonsoft.Json.Linq;
-using GUI_SceneManager;
 
 /// <summary>
 /// List of item icons. Each row binds to element [index] of the list path and reports card clicks

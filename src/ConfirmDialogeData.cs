@@ -1,9 +1,5 @@
-using FC.StaticGameData;
-using FC.SmartResource;
 
-using GUI_SceneManager;
 using FC.UI;
-using FC.BattleMapData;
 /// <summary>
 /// Data for a confirmation dialog: text, buttons, callback, price and lock state.
 /// </summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GDASchema;
 
 public class CrestShapeItem {
     /// <summary>

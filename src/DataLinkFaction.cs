@@ -1,6 +1,4 @@
 using FC;
-using FC.Debug;
-using FC.Log;
 using FC.Net;
 using FC.State;
 using FC.UI;

@@ -1,5 +1,4 @@
 using FC;
-using FC.Log;
 using FC.Net;
 using FC.State;
 using FC.UI;
@@ -8,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
+using Time = UnityEngine.Time;
 
 /// <summary>
 /// Binds a reward list to a UI node and links each entry to its indexed path.

@@ -1,6 +1,5 @@
 using FC;
 using FC.DS;
-using FC.Message;
 using FC.Net;
 using FC.State;
 using FC.UI;

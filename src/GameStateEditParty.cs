@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using FC;
-using FC.Data;
 using FC.State;
 using FC.UI;
+using View;
 using Debug = FC.Debug;
 
 /// <summary>

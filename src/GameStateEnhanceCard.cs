@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using FC;
-using FC.Input;
-using FC.Localisation;
 using FC.Net;
 using Newtonsoft.Json.Linq;
 using FC.Scene;

@@ -1,6 +1,4 @@
 using FC;
-using FC.Event;
-using FC.Localisation;
 using FC.Net;
 using FC.Scene;
 using FC.State;

@@ -1,4 +1,3 @@
-using Fantasy;
 using FC.Net;
 using FC.State;
 using FC.UI;
@@ -180,7 +179,7 @@ class GameStateGuildCreate : GameState
         if (!IsValidGuildString(createInfo.name) || createInfo.name.Length < 3 ||
             createInfo.name.Length > 16)
         {
-            string title = Fantasy.StringUtil.GetString("guild.create.guildnameDesc");
+            string title = StringUtil.GetString("guild.create.guildnameDesc");
             ConfirmDialogeData data = new ConfirmDialogeData(title, string.Empty, ConfirmDialogeData.ButtonFlag.OK, null);
             PushState("confirmDialoge", data);
             return;

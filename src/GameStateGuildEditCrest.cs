@@ -1,4 +1,3 @@
-using Fantasy;
 using FC.DS;
 using FC.Net;
 using FC.State;
@@ -303,7 +302,7 @@ class GameStateGuildEditCrest : GameState
         // Checked here only to show a message; the server's reply is what leads out of the screen.
         if (curHasGems < gemsCost)
         {
-            string title = Fantasy.StringUtil.GetString("guild.editCrest.editTip");
+            string title = StringUtil.GetString("guild.editCrest.editTip");
             ConfirmDialogeData data = new ConfirmDialogeData(title,
                     string.Empty, ConfirmDialogeData.ButtonFlag.OK, null);
             PushState("confirmDialoge", data);

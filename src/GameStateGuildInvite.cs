@@ -1,7 +1,6 @@
 using FC;
 using UnityEngine;
 using Newtonsoft.Json.Linq;
-using FC.Data;
 using FC.State;
 using FC.UI;
 using FC.Net;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using FC;
-using FC.Data;
 using FC.DS;
 using FC.State;
 using FC.UI;

@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 
 using FC;
 using FC.Net;
-using FC.Data;
 using FC.UI;
 using FC.DS;
 using FC.State;

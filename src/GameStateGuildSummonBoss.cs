@@ -1,7 +1,5 @@
 using FC.State;
-using FC.DataAccess;
 using FC.UI;
-using FC.Audio;
 using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json.Linq;

@@ -1,6 +1,4 @@
 using FC;
-using FC.Audio;
-using FC.DataAccess;
 using FC.UI;
 using UnityEngine;
 

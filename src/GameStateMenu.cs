@@ -6,7 +6,6 @@ using FC.State;
 using FC.DS;
 using FC.UI;
 using Newtonsoft.Json.Linq;
-using libx;
 using FC;
 
 public class GameStateMenu : GameState

@@ -7,6 +7,7 @@ using FC.State;
 using FC.UI;
 using FC.DS;
 using FC;
+using View;
 
 /// <summary>
 /// Main squad screen. Every button that leaves the screen or switches line-up first saves the deck

@@ -139,7 +139,7 @@ class GameStatePlayerInfo: GameState {
 		// A request is sent only when the prompt was accepted and a "changeName" request exists.
 		// Every other path restores the shown name from PlayerInfoUtil, discarding the typed text.
 		if ( ok ) {
-			FC.Net.Request changeNameRequest = this.GetRequest("changeName");
+			FC.Net.Request changeNameRequest = GameState.GetRequest("changeName");
 			if(changeNameRequest != null ) {
 				// Characters the filter rejects are stripped again here. validateUseName also
 				// rejects them while typing, but the value can still be set in other ways.
@@ -558,7 +558,7 @@ class GameStatePlayerInfo: GameState {
 	}
 
 	private void OnGoToChrome( GameObject obj ) {
-		this.GotoState( "chrome", null , true);
+		GameState.GotoState( "chrome", null , true);
 		SoundHelper.PlaySFX("UI/Button/Tap");
 	}
 

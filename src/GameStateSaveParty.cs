@@ -1,6 +1,5 @@
 using FC;
 using FC.DS;
-using FC.Event;
 using FC.Net;
 using FC.State;
 using FC.UI;

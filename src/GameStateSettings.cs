@@ -1,11 +1,9 @@
 using System;
-using CTEnums;
 using FC;
 using FC.DS;
 using FC.State;
 using FC.UI;
 
-using Device;
 
 using UnityEngine;
 

@@ -5,6 +5,7 @@ using FC;
 using FC.DS;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using Time = UnityEngine.Time;
 
 /// <summary>
 /// Reveal scene: plays one effect per summoned asset, lets a tap speed it up tenfold, then opens

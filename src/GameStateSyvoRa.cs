@@ -1,4 +1,3 @@
-using CTEnums;
 using FC;
 using FC.DS;
 using FC.State;

@@ -1,3 +1,5 @@
+using FC.State;
+
 /// <summary>
 /// Versus preview before a battle. The static BattleVersus* methods send getVSInfo and record the
 /// scene, music and opponent ids. The reply pushes this state, and the Battle button starts the

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using FC.DS;
-using FieldType = FC.DS.FieldType;
 using StringSplitOptions = System.StringSplitOptions;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 
 using FC;
 using FC.UI;
-using FC.GDS;
 
 /// <summary>
 /// Binds one guild-shop entry (item or card) to its UI: price, stock left, quantity to buy and, for

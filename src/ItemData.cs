@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using FC;
-using FC.Data;
 
 public class ItemData
 {

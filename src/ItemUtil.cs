@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using FC.DS;
 using FC.Net;
 using Newtonsoft.Json.Linq;
-using FieldType = FC.DS.FieldType;
 using StringSplitOptions = System.StringSplitOptions;
 using Hashtable = System.Collections.Hashtable;
 

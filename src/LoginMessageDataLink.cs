@@ -7,12 +7,10 @@ using System.Xml.Schema;
 using System.Linq;
 using System.Text;
 using FC;
-using FC.Liveops;
 using FC.UI;
 using FC.DS;
+using Time = UnityEngine.Time;
 
-using GUI_SceneManager;
-using FC.SoundFX;
 
 /// <summary>
 /// Announcement panel. The message list, the read-id list and the timing fields are static, so

@@ -1,5 +1,6 @@
 using System.Linq;
 using FC.Net;
+using FC.State;
 using UnityEngine;
 
 /// <summary>

@@ -5,7 +5,6 @@ using System.Linq;
 using FC.DS;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using FieldType = FC.DS.FieldType;
 using StringSplitOptions = System.StringSplitOptions;
 
 public class PartyUtil

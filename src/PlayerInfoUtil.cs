@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using FC.DS;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using FieldType = FC.DS.FieldType;
 using StringSplitOptions = System.StringSplitOptions;
 
 public static class PlayerInfoUtil

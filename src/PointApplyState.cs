@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using FC.DS;
-using FC.Audio;
 using FC.Net;
 using FC.State;
 using FC.UI;

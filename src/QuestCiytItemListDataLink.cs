@@ -5,7 +5,6 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using FC;
 using FC.UI;
-using FC.Data;
 
 public class QuestCiytItemListDataLink : UIDataLink
 {

@@ -1,5 +1,4 @@
 using System.Text;
-using FC.Data;
 using FC.DS;
 using FC.UI;
 using Newtonsoft.Json.Linq;

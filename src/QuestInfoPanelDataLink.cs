@@ -1,6 +1,5 @@
 using System;
 using FC;
-using FC.Data;
 using FC.DS;
 using FC.UI;
 using Newtonsoft.Json.Linq;

@@ -3,7 +3,6 @@ using FC;
 using FC.DS;
 using FC.UI;
 using Newtonsoft.Json.Linq;
-using SimpleJSON;
 using UnityEngine;
 using System;
 

@@ -1,4 +1,3 @@
-using Cysanor;
 using System.Collections.Generic;
 using UnityEngine;
 

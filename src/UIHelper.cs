@@ -1,13 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using FC;
-using FC.Assist;
-using FC.Data;
 using FC.DS;
-using FC.Effect;
 using FC.Net;
 using FC.UI;
-using FC.Unit;
 using RENNOTO;
 using Newtonsoft.Json.Linq;
 using UnityEngine;

@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using FC;
 using FC.DS;
 using FC.UI;
-using FC.Data;
 using UnityEngine;
 
 #region PublicData

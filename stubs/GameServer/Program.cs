@@ -1,0 +1,53 @@
+// Stand-in for the game's server (the real server is not rebuilt): the console program.
+//   GameServer <httpPort=8080> [<chatPort>] [--replies <dir>]...
+// It serves the HTTP side (HttpStandIn) on 127.0.0.1:<httpPort>; port 0 picks a free port, printed at
+// start. Reply folders given with --replies are searched before the default folder next to the
+// program, so a run can choose another player. <chatPort> is for the chat relay (a second listener).
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace GameServer
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int? httpPort = null;
+            int? chatPort = null;
+            var replyDirs = new List<string>();
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--replies" && i + 1 < args.Length)
+                    replyDirs.Add(args[++i]);
+                else if (int.TryParse(args[i], out int port) && port >= 0 && port <= 65535 && httpPort == null)
+                    httpPort = port;
+                else if (int.TryParse(args[i], out port) && port >= 0 && port <= 65535 && chatPort == null)
+                    chatPort = port;
+                else
+                {
+                    Console.Error.WriteLine("usage: GameServer [<httpPort>=8080] [<chatPort>] [--replies <dir>]...");
+                    return 2;
+                }
+            }
+
+            using var http = new HttpStandIn();
+            http.Start(httpPort ?? 8080, replyDirs.ToArray());
+            Console.WriteLine($"[server] http on 127.0.0.1:{http.Port}, replies from {string.Join(", ", http.ReplyDirs)}");
+
+            if (chatPort is int chat)
+            {
+                // The chat relay (ChatSocket's frames, notes/data_net.md §5) is a second listener
+                // started here on its own port; it is written separately.
+                Console.WriteLine($"[server] chat relay on 127.0.0.1:{chat}: not part of this build yet");
+            }
+
+            var stop = new ManualResetEventSlim();
+            Console.CancelKeyPress += (_, e) => { e.Cancel = true; stop.Set(); };
+            AppDomain.CurrentDomain.ProcessExit += (_, _) => stop.Set();
+            stop.Wait();
+            http.Stop();
+            return 0;
+        }
+    }
+}

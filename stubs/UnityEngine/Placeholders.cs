@@ -1,0 +1,171 @@
+// Stand-in for the UnityEngine engine API (part of the project's stubs): assets, art and animation
+// types as blank placeholders (nothing is drawn, nothing plays), yield instructions, attributes,
+// GUI and the Android bridge (there is no Android VM, so calls do nothing).
+using System;
+
+namespace UnityEngine
+{
+    // ---------------------------------------------------------------- assets
+
+    public class TextAsset : Object
+    {
+        readonly string content;
+
+        public TextAsset() : this("") { }
+
+        /// <summary>Stand-in only: a text asset holding <paramref name="text"/>.</summary>
+        public TextAsset(string text) => content = text ?? "";
+
+        public string text => content;
+        public override string ToString() => content;
+    }
+
+    public class Texture : Object { }
+    public class Texture2D : Texture { }
+    public class Font : Object { }
+    public class Shader : Object { }
+    public class Material : Object { }
+    public class Sprite : Object { }
+
+    // ---------------------------------------------------------------- components that would draw or animate
+
+    public class Camera : Behaviour
+    {
+        /// <summary>The first enabled camera on an active object tagged "MainCamera".</summary>
+        public static Camera main
+        {
+            get
+            {
+                foreach (GameObject go in Engine.SnapshotGameObjects())
+                {
+                    if (go.tag != "MainCamera" || !go.activeInHierarchy) continue;
+                    foreach (Camera c in go.GetComponents<Camera>())
+                        if (c.enabled) return c;
+                }
+                return null;
+            }
+        }
+    }
+
+    public class TextMesh : Component
+    {
+        public string text { get; set; } = "";
+        public Color color { get; set; } = Color.white;
+    }
+
+    public struct AnimatorStateInfo
+    {
+        /// <summary>Always 1: in the stand-in every animation has already finished.</summary>
+        public float normalizedTime => 1f;
+    }
+
+    /// <summary>Nothing plays.</summary>
+    public class Animator : Behaviour
+    {
+        public float speed { get; set; } = 1f;
+
+        public void Play(string stateName) { }
+        public void Play(string stateName, int layer, float normalizedTime) { }
+        public void Rebind() { }
+        public void SetInteger(string name, int value) { }
+        public void SetBool(string name, bool value) { }
+        public void SetTrigger(string name) { }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new();
+    }
+
+    public struct Keyframe
+    {
+        public float time, value;
+
+        public Keyframe(float time, float value)
+        {
+            this.time = time;
+            this.value = value;
+        }
+    }
+
+    /// <summary>Linear interpolation between keys, clamped at both ends. With no keys given, the curve from (0,0) to (1,1).</summary>
+    public class AnimationCurve
+    {
+        public Keyframe[] keys;
+
+        public AnimationCurve() : this(new Keyframe(0f, 0f), new Keyframe(1f, 1f)) { }
+
+        public AnimationCurve(params Keyframe[] keys)
+        {
+            this.keys = (Keyframe[])keys.Clone();
+            Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time));
+        }
+
+        public float Evaluate(float time)
+        {
+            if (keys == null || keys.Length == 0) return 0f;
+            if (time <= keys[0].time) return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+            {
+                if (time > keys[i].time) continue;
+                Keyframe a = keys[i - 1], b = keys[i];
+                float span = b.time - a.time;
+                return span <= 0f ? b.value : a.value + (b.value - a.value) * (time - a.time) / span;
+            }
+            return keys[keys.Length - 1].value;
+        }
+    }
+
+    // ---------------------------------------------------------------- enums, yield instructions, attributes
+
+    public enum SpriteAlignment { Center, TopLeft, TopCenter, TopRight, LeftCenter, RightCenter, BottomLeft, BottomCenter, BottomRight, Custom }
+
+    public class YieldInstruction { }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        /// <summary>Stand-in only: public so the game's own coroutine runner can read the wait.</summary>
+        public float seconds;
+
+        public WaitForSeconds(float seconds) => this.seconds = seconds;
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HideInInspector : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ExecuteInEditMode : Attribute { }
+
+    /// <summary>AddComponent adds the required components first.</summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        internal readonly Type[] Types;
+
+        public RequireComponent(Type requiredComponent) => Types = new[] { requiredComponent };
+        public RequireComponent(Type requiredComponent, Type requiredComponent2) => Types = new[] { requiredComponent, requiredComponent2 };
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) =>
+            Types = new[] { requiredComponent, requiredComponent2, requiredComponent3 };
+    }
+
+    // ---------------------------------------------------------------- GUI and Android
+
+    public static class GUI
+    {
+        /// <summary>Nothing is drawn.</summary>
+        public static void Label(Rect position, string text) { }
+    }
+
+    public class AndroidJavaObject : IDisposable
+    {
+        public AndroidJavaObject(string className, params object[] args) { }
+
+        public void Call(string methodName, params object[] args) { }
+        public T CallStatic<T>(string methodName, params object[] args) => default;
+        public void Dispose() { }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+}
