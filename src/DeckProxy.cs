@@ -931,7 +931,7 @@ public class DeckProxy {
     /// <summary>
     /// 进行保存队伍 的模型操作
     /// </summary>
-    public SaveDeckInfo SaveCurDeck(Net.Request saveDeck)
+    public SaveDeckInfo SaveCurDeck(FC.Net.Request saveDeck)
     {
         if (CaculateTotalCost() > PlayerInfoUtil.maxBP)
         {

@@ -84,7 +84,7 @@ public class GameStateSummon : FC.State.GameState
 
         // Copies the pressed slice data into the normal and current slices so the summon button
         // always draws as pressed; its click handler does nothing.
-        UIButtonSliced btn = (UIButtonSliced)summon_Btn;
+        FC.UI.UIButtonSliced btn = (FC.UI.UIButtonSliced)summon_Btn;
         btn.normalSliceData = btn.pressSliceData;
         btn.slicedData = btn.pressSliceData;
         
