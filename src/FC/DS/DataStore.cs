@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using Newtonsoft.Json.Linq;
 
 namespace FC.DS
@@ -23,7 +24,23 @@ namespace FC.DS
             this.id = id;
         }
 
-        public abstract object GetValue(string path);
+        /// <summary>The whole contents of the store.</summary>
+        protected abstract object Root { get; }
+
+        /// <summary>The value at the path, or null when the path leads nowhere.</summary>
+        public object GetValue(string path)
+        {
+            object node = Root;
+            foreach (object step in DataPath.Split(path))
+            {
+                node = Child(node, step);
+                if (node == null)
+                {
+                    return null;
+                }
+            }
+            return node;
+        }
 
         protected abstract void Store(string path, object value);
 
@@ -50,6 +67,53 @@ namespace FC.DS
             {
                 manager.Notify(this, path);
             }
+        }
+
+        /// <summary>
+        /// One step into a value: an index of a list, array or JSON array; a key of a dictionary
+        /// or JSON object; a field or property of an object.
+        /// </summary>
+        protected static object Child(object node, object step)
+        {
+            if (node == null)
+            {
+                return null;
+            }
+            JToken token = node as JToken;
+            if (token != null)
+            {
+                if (step is int)
+                {
+                    JArray array = token as JArray;
+                    return array != null && (int)step < array.Count ? array[(int)step] : null;
+                }
+                JObject obj = token as JObject;
+                return obj != null ? obj[(string)step] : null;
+            }
+            if (step is int)
+            {
+                IList list = node as IList;
+                int index = (int)step;
+                return list != null && index >= 0 && index < list.Count ? list[index] : null;
+            }
+            string name = (string)step;
+            IDictionary dict = node as IDictionary;
+            if (dict != null)
+            {
+                return dict.Contains(name) ? dict[name] : null;
+            }
+            Type type = node.GetType();
+            FieldInfo field = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (field != null)
+            {
+                return field.GetValue(node);
+            }
+            PropertyInfo property = type.GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (property != null && property.CanRead && property.GetIndexParameters().Length == 0)
+            {
+                return property.GetValue(node, null);
+            }
+            return null;
         }
 
         /// <summary>

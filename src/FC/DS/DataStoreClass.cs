@@ -20,18 +20,9 @@ namespace FC.DS
             this.data = data;
         }
 
-        public override object GetValue(string path)
+        protected override object Root
         {
-            object node = data;
-            foreach (object step in DataPath.Split(path))
-            {
-                node = Child(node, step);
-                if (node == null)
-                {
-                    return null;
-                }
-            }
-            return node;
+            get { return data; }
         }
 
         protected override void Store(string path, object value)
@@ -53,49 +44,6 @@ namespace FC.DS
                 return;
             }
             Put(node, steps[steps.Count - 1], value);
-        }
-
-        private static object Child(object node, object step)
-        {
-            if (node == null)
-            {
-                return null;
-            }
-            JToken token = node as JToken;
-            if (token != null)
-            {
-                if (step is int)
-                {
-                    JArray array = token as JArray;
-                    return array != null && (int)step < array.Count ? array[(int)step] : null;
-                }
-                JObject obj = token as JObject;
-                return obj != null ? obj[(string)step] : null;
-            }
-            if (step is int)
-            {
-                IList list = node as IList;
-                int index = (int)step;
-                return list != null && index >= 0 && index < list.Count ? list[index] : null;
-            }
-            string name = (string)step;
-            IDictionary dict = node as IDictionary;
-            if (dict != null)
-            {
-                return dict.Contains(name) ? dict[name] : null;
-            }
-            Type type = node.GetType();
-            FieldInfo field = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-            if (field != null)
-            {
-                return field.GetValue(node);
-            }
-            PropertyInfo property = type.GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-            if (property != null && property.CanRead && property.GetIndexParameters().Length == 0)
-            {
-                return property.GetValue(node, null);
-            }
-            return null;
         }
 
         private static void Put(object node, object step, object value)

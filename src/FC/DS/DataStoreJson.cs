@@ -17,18 +17,9 @@ namespace FC.DS
         {
         }
 
-        public override object GetValue(string path)
+        protected override object Root
         {
-            JToken node = root;
-            foreach (object step in DataPath.Split(path))
-            {
-                node = Child(node, step);
-                if (node == null)
-                {
-                    return null;
-                }
-            }
-            return node;
+            get { return root; }
         }
 
         protected override void Store(string path, object value)
@@ -47,7 +38,7 @@ namespace FC.DS
             JToken node = root;
             for (int i = 0; i < steps.Count - 1; i++)
             {
-                JToken next = Child(node, steps[i]);
+                JToken next = (JToken)Child(node, steps[i]);
                 if (next == null || next.Type == JTokenType.Null)
                 {
                     next = steps[i + 1] is int ? (JToken)new JArray() : new JObject();
@@ -78,18 +69,6 @@ namespace FC.DS
             }
             JToken token = value as JToken;
             return token != null ? token : JToken.FromObject(value);
-        }
-
-        private static JToken Child(JToken node, object step)
-        {
-            if (step is int)
-            {
-                JArray array = node as JArray;
-                int index = (int)step;
-                return array != null && index >= 0 && index < array.Count ? array[index] : null;
-            }
-            JObject obj = node as JObject;
-            return obj != null ? obj[(string)step] : null;
         }
 
         private static void Put(JToken node, object step, JToken value)
