@@ -317,7 +317,7 @@ class GameStateGuildShop : GameState
         // skipped.
         if (itemData.bIsNormal)
         {
-            Net.Request request = GameState.GetRequest("buyGuildShopNormalItem");
+            FC.Net.Request request = GameState.GetRequest("buyGuildShopNormalItem");
 
             if (request != null)
             {
@@ -331,7 +331,7 @@ class GameStateGuildShop : GameState
         }
         else
         {
-            Net.Request request = GameState.GetRequest("buyGuildShopInitialItem");
+            FC.Net.Request request = GameState.GetRequest("buyGuildShopInitialItem");
 
             if (request != null)
             {

@@ -53,7 +53,7 @@ namespace FC
         }
 
         /// <summary>An int from a number, a numeric string or a JSON value; the default otherwise.</summary>
-        public static int ParseInt(object value, int defaultValue)
+        public static int ParseInt(object value, int defaultValue = 0)
         {
             JValue jv = value as JValue;
             if (jv != null)
