@@ -326,7 +326,7 @@ public class GameStateMiniGame : GameState
         if ( chrome != null && !chrome.isShow )
         {
             DisableState(GameStateMenu.StateName);
-            DisableState(GameStateChatDialog.stateName);
+            DisableState(GameStateChatDialoge.StateName);
             ActiveState(GameStateBackground.StateName, GameStateBackground.BackgroundHomeData, true);
         }
     }

@@ -488,7 +488,7 @@ public class GameStateVersus : global::FC.State.GameState
 			global::FC.State.GameState.PushState("confirmDialoge", data);
 			return;
 		}
-		UseItemConfirmingData initData = new UseItemConfirmingData(1, string.Empty, 1, isUseAll: true, delegate(bool yes)
+		UseItemConfirmingData initData = new UseItemConfirmingData(1, string.Empty, 1, true, delegate(bool yes)
 		{
 			if (yes)
 			{

@@ -110,7 +110,7 @@ public static class Module
 
                 if (GameStateFTE.IsInFte)
                 {
-                    GameStateFTE.EmitFTEMsgs(200);
+                    GameStateFTE.EmitFTEMsgs(1, 200);
                 }
                 else
                 {

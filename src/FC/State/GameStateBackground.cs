@@ -9,6 +9,11 @@ namespace FC.State
 	public class GameStateBackground : GameState
 	{
 		public const string StateName = "Background";
+
+		/// <summary>
+		/// Enter data for the home background: the common background image the other screens show.
+		/// </summary>
+		public const string BackgroundHomeData = "Art/Common/background/common_bg";
 		
 		public override string id {
 			get { return StateName; }
