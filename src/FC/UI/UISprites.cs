@@ -219,4 +219,11 @@ namespace FC.UI
             }
         }
     }
+
+    /// <summary>
+    /// A node that shows a 3-D effect; the effect is art, so nothing is loaded or drawn.
+    /// </summary>
+    public class UI3DEffectLoader : UIWidget
+    {
+    }
 }

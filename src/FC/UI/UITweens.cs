@@ -283,27 +283,56 @@ namespace FC.UI
     }
 
     /// <summary>
-    /// A drawn animation of a node. Nothing is drawn, so Play ends it at once: finishFunction is
-    /// called, and the node gets OnAnimationEnd for each name in events.
+    /// An animation of a node. It plays when its node is shown and when Play is called, takes
+    /// length seconds of frames, sends its events in order as OnAnimationEnd(name) spread over
+    /// that time, and calls finishFunction at its end. Nothing is drawn.
     /// </summary>
     public class UIAnimation : MonoBehaviour
     {
         public Action finishFunction;
 
-        /// <summary>Names of the animation's events, sent in order as OnAnimationEnd(name) when it plays.</summary>
+        /// <summary>Names of the animation's events.</summary>
         public string[] events;
+
+        public float length = 0.5f;
+
+        public bool playOnShow = true;
+
+        private float elapsed_ = -1f;
+        private int sent_;
 
         public void Play(bool forward = true)
         {
-            if (finishFunction != null)
+            elapsed_ = 0f;
+            sent_ = 0;
+        }
+
+        private void OnEnable()
+        {
+            if (playOnShow)
             {
-                finishFunction();
+                Play(true);
             }
-            if (events != null)
+        }
+
+        private void Update()
+        {
+            if (elapsed_ < 0f)
             {
-                foreach (string name in events)
+                return;
+            }
+            elapsed_ += Time.deltaTime;
+            int count = events == null ? 0 : events.Length;
+            while (sent_ < count && elapsed_ >= length * (sent_ + 1) / count)
+            {
+                gameObject.SendMessage("OnAnimationEnd", events[sent_++], SendMessageOptions.DontRequireReceiver);
+            }
+            if (elapsed_ >= length)
+            {
+                elapsed_ = -1f;
+                if (finishFunction != null)
                 {
-                    gameObject.SendMessage("OnAnimationEnd", name, SendMessageOptions.DontRequireReceiver);
+                    finishFunction();
                 }
             }
         }
