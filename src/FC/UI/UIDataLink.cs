@@ -65,7 +65,16 @@ namespace FC.UI
                 }
                 return actions_;
             }
-            set { actions_ = value; }
+            set
+            {
+                actions_ = value;
+                OnActionsChanged();
+            }
+        }
+
+        /// <summary>Called when another emitter is given to the link.</summary>
+        protected virtual void OnActionsChanged()
+        {
         }
 
         /// <summary>The path the link reads, for the store's change notices.</summary>
@@ -334,6 +343,22 @@ namespace FC.UI
             link.dataPath = ItemPath(index);
             link.actions = actions;
             link.Sync();
+        }
+
+        /// <summary>The items linked already report to the new emitter too.</summary>
+        protected override void OnActionsChanged()
+        {
+            if (itemType_ == null)
+            {
+                return;
+            }
+            foreach (UIDataLink link in GetComponentsInChildren<UIDataLink>(true))
+            {
+                if (link != this && itemType_.IsInstanceOfType(link))
+                {
+                    link.actions = actions;
+                }
+            }
         }
     }
 }
