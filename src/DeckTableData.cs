@@ -53,7 +53,7 @@ public class DeckTableData
 			if(firstDeckColumnData != null && firstDeckColumnData.itemDatas != null 
 			   && firstDeckColumnData.itemDatas.Count > 0)
 			{
-				DeckItemVO firstVo = firstDeckColumnData.itemDatas[0];
+				DeckColumnItemData firstVo = firstDeckColumnData.itemDatas[0];
 				if(firstVo != null && firstVo.cardData != null)
 				{
 					haveTeamLeader = true;

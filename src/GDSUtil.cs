@@ -145,6 +145,49 @@ public static class GDSUtil
         return unlockLevel;
     }
 
+    /// <summary>
+    /// Whether the player may save line-ups (the save-party screen): from the level
+    /// gds_CanSavePartyLevel gives on.
+    /// </summary>
+    public static bool gds_CanSaveParty()
+    {
+        return PlayerInfoUtil.level >= gds_CanSavePartyLevel();
+    }
+
+    /// <summary>
+    /// The player level that opens saving line-ups: the lowest level of the playerLevel table whose
+    /// row sets "saveParty" (any value above 0). 0 when no row does, so saving is always open.
+    /// </summary>
+    public static int gds_CanSavePartyLevel()
+    {
+        JToken token = null;
+        if (gdsObject != null)
+        {
+            gdsObject.TryGetValue("playerLevel", out token);
+        }
+        int unlock = 0;
+        if (token == null)
+        {
+            return unlock;
+        }
+        foreach (var item in token)
+        {
+            foreach (JObject sub_item in item)
+            {
+                if (sub_item.Value<int?>("saveParty").GetValueOrDefault() <= 0)
+                {
+                    continue;
+                }
+                int level = sub_item.Value<int>("level");
+                if (unlock == 0 || level < unlock)
+                {
+                    unlock = level;
+                }
+            }
+        }
+        return unlock;
+    }
+
     static int maxSquadIndex_;
     public static int maxSquadIndex
     {
