@@ -1,0 +1,59 @@
+using FC.State;
+using FC.Net;
+using Newtonsoft.Json.Linq;
+
+/// <summary>
+/// Logs the account in with the ids kept from the last login (KID). The reply fills the global
+/// stores; the ids it gives are kept, and the player goes on to the tutorial when it was broken
+/// off before the faction choice, or else home.
+/// </summary>
+public class GameStateLogin : GameState
+{
+    public const string StateName = "login";
+
+    public static string world = "1";
+    public static string account = string.Empty;
+    public static string naid = string.Empty;
+    public static string uid = string.Empty;
+
+    public override string id
+    {
+        get { return StateName; }
+    }
+
+    public override void Initialize()
+    {
+    }
+
+    protected override void OnEnter(object data)
+    {
+        Request request = GetRequest(StateName);
+        request.AddData("account", account);
+        request.AddData("naid", KID.naid);
+        request.AddData("uid", KID.uid);
+        request.AddData("token", KID.access_token);
+        SendRequest(request);
+    }
+
+    public override bool OnNetEvent(string id, JToken data)
+    {
+        if (id != StateName || !isShow)
+        {
+            return false;
+        }
+        naid = data.Value<string>("naid");
+        uid = data.Value<string>("uid");
+        world = data.Value<string>("world");
+        KID.naid = naid;
+        KID.uid = uid;
+        KID.access_token = data.Value<string>("token");
+        AppMgr.Instance.StartOTACheck();
+
+        GameStateFTE fte = GetState(GameStateFTE.StateName) as GameStateFTE;
+        if (!fte.ProcessBrokenFTE())
+        {
+            GotoState("chrome", null, true);
+        }
+        return true;
+    }
+}
