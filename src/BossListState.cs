@@ -420,7 +420,7 @@ public class BossListState : GameState
 	public void SendBossListMsg()
 	{
 		var request = GetRequest("getBossList");
-		if(request != (Request)null)
+		if(request != (FC.Net.Request)null)
 		{
 			SendRequest(request, null);
 		}

@@ -2,6 +2,7 @@ using UnityEngine;
 using FC.Net;
 using FC.UI;
 using Newtonsoft.Json.Linq;
+using FC.State;
 
 /// <summary>
 /// Reward tier dialog for a city event, with player and guild tabs that share one data store.

@@ -277,7 +277,7 @@ public class DataLinkSummonItem : UIDataLink {
 								return;
 							}
 							
-							Request req = Facade.Instance.GetRequest("itemBuy");
+							FC.Net.Request req = Facade.Instance.GetRequest("itemBuy");
 							req.AddData("itemId", 4);
 							req.AddData("itemCount", nNeedCount);
 							

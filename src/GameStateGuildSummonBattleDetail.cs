@@ -2,6 +2,7 @@ using FC.UI;
 using Newtonsoft.Json.Linq;
 using FC.Net;
 using FC;
+using FC.State;
 
 /// <summary>
 /// Guild summon battle results with the player's own row pinned separately as "myself".

@@ -213,7 +213,7 @@ public class GameStateGuildSummonBoss : GameState
   /// </summary>
   public static void SentRequest()
   {
-    Net.Request request = GetRequest("getGuildBoss");
+    FC.Net.Request request = GetRequest("getGuildBoss");
     SendRequest(request);
   }
 
@@ -487,7 +487,7 @@ public class GameStateGuildSummonBoss : GameState
   private void OptionButtonClick(GameObject obj)
   {
     string str = this.battleTipLabel.text;
-    Net.Request request = null;
+    FC.Net.Request request = null;
     if (str.Equals(joinStr))
     {
       request = GetRequest("getGuild");
@@ -592,7 +592,7 @@ public class GameStateGuildSummonBoss : GameState
   private void Detail(GameObject obj)
   {
     // Its response, guildBossRankList, opens the battle detail state.
-    Net.Request request = GetRequest("guildBossRankList");
+    FC.Net.Request request = GetRequest("guildBossRankList");
     request.AddData("battleId", battleId);
     request.AddData("month", month);
     SendRequest(request);

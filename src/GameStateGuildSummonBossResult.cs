@@ -90,7 +90,7 @@ public class GameStateGuildSummonBossResult : FC.State.GameState
 
   private void GoToGuildShop(GameObject obj)
   {
-    Net.Request request = GetRequest("getGuildShopItems");
+    FC.Net.Request request = GetRequest("getGuildShopItems");
     if (request != null)
     {
       SendRequest(request);
