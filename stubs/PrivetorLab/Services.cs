@@ -65,7 +65,7 @@ namespace PrivetorLab.ADS
             KDebug.Log("KADS.StartNewRelic (stand-in: no monitoring)");
         }
 
-        public static void OpenUserVoice(string uid, string userName)
+        public static void OpenUserVoice(int uid, string userName)
         {
             KDebug.Log("KADS.OpenUserVoice uid:{0} name:{1} (stand-in: no support page)", uid, userName);
         }
