@@ -1,6 +1,7 @@
 // Stand-in for the PrivetorLab vendor SDK: payments (PrivetorLab.KPay) and the separate "SODA"
 // promotion/rewards SDK (namespace Privetor). Nothing here ever pays or grants anything: no
 // purchase completes, no reward is offered (SODAOnReward is never raised), calls are only logged.
+using System;
 using PrivetorLab.Util;
 using UnityEngine;
 
@@ -10,6 +11,30 @@ namespace PrivetorLab.KPay
     public class KPayTransaction
     {
         public string purchaseData;
+    }
+
+    // The store's purchase flow. Nothing is ever paid: every purchase ends unpaid, answered with
+    // onFailed("unpaid") on a later main-loop frame; onPaid is never called.
+    public class KPayMgr
+    {
+        private static KPayMgr instance;
+
+        public static KPayMgr getInstance()
+        {
+            if (instance == null)
+                instance = new KPayMgr();
+            return instance;
+        }
+
+        public void Purchase(string productId, Action<KPayTransaction> onPaid, Action<string> onFailed)
+        {
+            KDebug.Log("KPay purchase {0} (stand-in: never paid)", productId);
+            KMainLoop.Post(() =>
+            {
+                if (onFailed != null)
+                    onFailed("unpaid");
+            });
+        }
     }
 }
 
