@@ -2,6 +2,7 @@
 // types as blank placeholders (nothing is drawn, nothing plays), yield instructions, attributes,
 // GUI and the Android bridge (there is no Android VM, so calls do nothing).
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -151,8 +152,18 @@ namespace UnityEngine
 
     public static class GUI
     {
-        /// <summary>Nothing is drawn.</summary>
-        public static void Label(Rect position, string text) { }
+        private static readonly Dictionary<Rect, string> shown = new Dictionary<Rect, string>();
+
+        /// <summary>Nothing is drawn: the text screen prints a label's text when it changes.</summary>
+        public static void Label(Rect position, string text)
+        {
+            if (shown.TryGetValue(position, out string old) && old == text)
+            {
+                return;
+            }
+            shown[position] = text;
+            Console.WriteLine("[GUI] " + text);
+        }
     }
 
     public class AndroidJavaObject : IDisposable
