@@ -1,6 +1,7 @@
 using UnityEngine;
 using FC.Net;
 using FC.UI;
+using FC.State;
 using Newtonsoft.Json.Linq;
 
 /// <summary>
