@@ -3,7 +3,6 @@ using FC.Net;
 using FC.UI;
 using FC.State;
 using Newtonsoft.Json.Linq;
-using FC.State;
 
 /// <summary>
 /// Reward tier dialog for a city event, with player and guild tabs that share one data store.
