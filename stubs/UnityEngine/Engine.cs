@@ -95,7 +95,11 @@ namespace UnityEngine
         /// <summary>Destroys every object and clears the engine's statics (PlayerPrefs is reloaded from its file).</summary>
         public static void Reset()
         {
-            foreach (GameObject go in Roots) DestroyNow(go);
+            // Objects that scripts make while they are destroyed are destroyed too.
+            for (int pass = 0; pass < 3 && Roots.Count > 0; pass++)
+            {
+                foreach (GameObject go in Roots) DestroyNow(go);
+            }
             lock (sync)
             {
                 gameObjects.Clear();
