@@ -15,13 +15,13 @@ using UnityEngine;
 public abstract class GameStateUpgradeBaseState : GameState
 {
     /// <summary>The store of the card list the upgrade is fed from (created by the screen).</summary>
-    public const string DataStore_SacrificeCards = "DataStoreSacrificeCards";
+    protected const string DataStore_SacrificeCards = "DataStoreSacrificeCards";
 
     /// <summary>The store of the sort options.</summary>
-    public const string DataStore_SortOptions = SortOptionItemDataLink.DataStore_SortOptions;
+    protected const string DataStore_SortOptions = SortOptionItemDataLink.DataStore_SortOptions;
 
     /// <summary>The node a dragged card has to be dropped on: the upgrade panel, with its card slots.</summary>
-    public const string Node_CollisionArea = "ID_MainCardPanel";
+    protected const string Node_CollisionArea = "ID_MainCardPanel";
 
     /// <summary>Every card the player owns, by gid (the screen fills it).</summary>
     protected Dictionary<int, DeckItemVO> allData = new Dictionary<int, DeckItemVO>();

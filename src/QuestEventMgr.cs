@@ -42,19 +42,19 @@ using UnityEngine;
 /// </summary>
 public class QuestEventMgr
 {
-    public const string EVENT_DIALOG = "dialog";
-    public const string EVENT_CARD = "card";
-    public const string EVENT_ITEM = "item";
-    public const string EVENT_RES = "res";
-    public const string EVENT_BATTLE = "battle";
-    public const string EVENT_BOSS = "boss";
-    public const string EVENT_RIVAL = "rival";
+    private const string EVENT_DIALOG = "dialog";
+    private const string EVENT_CARD = "card";
+    private const string EVENT_ITEM = "item";
+    private const string EVENT_RES = "res";
+    private const string EVENT_BATTLE = "battle";
+    private const string EVENT_BOSS = "boss";
+    private const string EVENT_RIVAL = "rival";
 
     /// <summary>The stamina (AP) potion, offered when AP runs short.</summary>
-    public const int ITEM_AP_POTION = 2;
+    private const int ITEM_AP_POTION = 2;
 
     /// <summary>The mana (BP) potion.</summary>
-    public const int ITEM_BP_POTION = 1;
+    private const int ITEM_BP_POTION = 1;
 
     /// <summary>The level-up popup's store (GameStateLevelup keeps its payload there).</summary>
     private const string DataStore_LevelUp = "ds_levelup";
