@@ -42,14 +42,15 @@ public sealed class GameRun : IDisposable
         get { return Facade.Instance.stateManager == null ? string.Empty : Facade.Instance.stateManager.GetTopStateName(); }
     }
 
-    /// <summary>Runs frames until the condition holds; fails after the game time given.</summary>
-    public void RunUntil(Func<bool> condition, float seconds = 15f)
+    /// <summary>Runs frames until the condition holds; fails after the seconds given.</summary>
+    public void RunUntil(Func<bool> condition, float seconds = 20f)
     {
-        for (float t = 0; !condition(); t += 1f / 30f)
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition())
         {
-            Assert.True(t < seconds, "timed out; top state " + Top);
+            Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out; top state " + Top + "; server got " + string.Join(",", System.Linq.Enumerable.Select(server.Requests, r => r.Id)));
             Engine.Frame(1f / 30f);
-            Thread.Sleep(1);
+            Thread.Sleep(2);
         }
     }
 

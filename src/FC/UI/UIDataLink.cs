@@ -25,6 +25,7 @@ namespace FC.UI
 
         private EventEmitter actions_;
         private string subscribedTo_;
+        private DataStoreManager subscribedManager_;
         private int dispatching_;
         private bool changedAgain_;
         private List<UIListBase> deferredLists_;
@@ -37,12 +38,7 @@ namespace FC.UI
             {
                 if (subscribedTo_ != null && subscribedTo_ != value)
                 {
-                    DataStoreManager manager = Manager();
-                    if (manager != null)
-                    {
-                        manager.Unsubscribe(subscribedTo_, this);
-                    }
-                    subscribedTo_ = null;
+                    Unsubscribe();
                 }
                 dataStoreID_ = value;
             }
@@ -98,6 +94,7 @@ namespace FC.UI
             released_ = false;
             manager.Subscribe(dataStoreID_, this);
             subscribedTo_ = dataStoreID_;
+            subscribedManager_ = manager;
             DataStore ds = manager.GetDataStore(dataStoreID_);
             if (ds != null)
             {
@@ -135,11 +132,7 @@ namespace FC.UI
             if (this == null)
             {
                 // Destroyed before it could say so (its object was never active).
-                DataStoreManager manager = Manager();
-                if (manager != null)
-                {
-                    manager.Unsubscribe(ds.id, this);
-                }
+                Unsubscribe();
                 return;
             }
             if (released_ || ds.id != dataStoreID_)
@@ -231,15 +224,14 @@ namespace FC.UI
 
         private void Unsubscribe()
         {
-            if (subscribedTo_ != null)
+            // The store manager subscribed to is told, not the facade's current one: a link
+            // destroyed with its scene must not bring a facade into being.
+            if (subscribedTo_ != null && subscribedManager_ != null)
             {
-                DataStoreManager manager = Manager();
-                if (manager != null)
-                {
-                    manager.Unsubscribe(subscribedTo_, this);
-                }
-                subscribedTo_ = null;
+                subscribedManager_.Unsubscribe(subscribedTo_, this);
             }
+            subscribedTo_ = null;
+            subscribedManager_ = null;
         }
 
         internal static DataStoreManager Manager()

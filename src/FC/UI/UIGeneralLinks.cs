@@ -87,16 +87,13 @@ namespace FC.UI
         {
             public UIGeneralCallbackForDSs owner;
             public string storeId;
+            public DataStoreManager manager;
 
             public void OnDataStoreChanged(DataStore ds, string path)
             {
                 if (owner == null)
                 {
-                    DataStoreManager manager = UIDataLink.Manager();
-                    if (manager != null)
-                    {
-                        manager.Unsubscribe(storeId, this);
-                    }
+                    manager.Unsubscribe(storeId, this);
                     return;
                 }
                 owner.Changed();
@@ -128,6 +125,7 @@ namespace FC.UI
                     StoreWatch watch = new StoreWatch();
                     watch.owner = link;
                     watch.storeId = id;
+                    watch.manager = manager;
                     manager.Subscribe(id, watch);
                     link.watches_.Add(watch);
                 }
@@ -160,14 +158,10 @@ namespace FC.UI
 
         internal void Unwatch()
         {
-            DataStoreManager manager = UIDataLink.Manager();
             foreach (StoreWatch watch in watches_)
             {
                 watch.owner = null;
-                if (manager != null)
-                {
-                    manager.Unsubscribe(watch.storeId, watch);
-                }
+                watch.manager.Unsubscribe(watch.storeId, watch);
             }
             watches_.Clear();
         }
