@@ -133,8 +133,8 @@ namespace FC.State
         }
 
         /// <summary>
-        /// Enters a static state. One that is active already enters again with the new data only
-        /// when reenter is true.
+        /// Enters a static state. One that is active already enters again when it is given new
+        /// data, or when reenter is true; otherwise it stays as it is.
         /// </summary>
         public void ActiveState(string id, object data = null, bool reenter = false)
         {
@@ -145,7 +145,7 @@ namespace FC.State
             }
             if (statics.Contains(state))
             {
-                if (!reenter)
+                if (!reenter && data == null)
                 {
                     return;
                 }
