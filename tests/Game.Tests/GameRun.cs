@@ -66,6 +66,50 @@ public sealed class GameRun : IDisposable
         Engine.Frame(1f / 30f);
     }
 
+    /// <summary>Touches the node and runs until the state is on top.</summary>
+    public void Click(string name, string state)
+    {
+        Click(name);
+        RunUntil(() => Top == state);
+    }
+
+    /// <summary>Drags the shown node onto the other one, as a finger would.</summary>
+    public void Drag(string from, string to)
+    {
+        GameObject a = UITouch.FindTopmost(from);
+        Assert.True(a != null, UITouch.lastReport);
+        GameObject b = UITouch.FindTopmost(to);
+        Assert.True(b != null && UITouch.Drag(a, b), UITouch.lastReport);
+        Engine.Frame(1f / 30f);
+    }
+
+    /// <summary>The text of the label at the path ("Parent/Child", "List[i]") on the topmost shown screen that has it; null when none shows it.</summary>
+    public string Text(string path)
+    {
+        foreach (UIScreen screen in ScreensManager.Instance.VisibleScreens())
+        {
+            UINode node = screen;
+            foreach (string step in path.Split('/'))
+            {
+                node = node != null ? node.GetUINode(step) : null;
+            }
+            if (node != null && node.gameObject.activeInHierarchy)
+            {
+                UILabel label = node.GetComponent<UILabel>();
+                return label != null ? label.text : null;
+            }
+        }
+        return null;
+    }
+
+    /// <summary>The fields of the last request of that id the server got.</summary>
+    public System.Collections.Generic.IReadOnlyDictionary<string, string> Sent(string id)
+    {
+        ReceivedRequest last = System.Linq.Enumerable.LastOrDefault(server.Requests, r => r.Id == id);
+        Assert.True(last != null, "the server got no " + id);
+        return last.Fields;
+    }
+
     /// <summary>From the program's start through server select and login to home.</summary>
     public void LogIn()
     {

@@ -318,6 +318,8 @@ namespace FC.UI
 
     /// <summary>
     /// A scrolling list, one item per row; focus is the item in view, and OnFocus hears when it changes.
+    /// Each frame the list works out the item in view from how far the panel it lies in is scrolled
+    /// (the first item before any scroll) and makes it the focus when it is another one.
     /// </summary>
     public class UIScrollList : UIListBase
     {
@@ -326,6 +328,7 @@ namespace FC.UI
         public FocusDelegate OnFocus;
 
         private int focus_;
+        private int inView_ = -1;
 
         public int focus
         {
@@ -333,11 +336,39 @@ namespace FC.UI
             set
             {
                 focus_ = value;
+                inView_ = value;
                 if (OnFocus != null)
                 {
                     OnFocus(value);
                 }
             }
+        }
+
+        /// <summary>Reports the item now in view as the focus when it changed.</summary>
+        public void LateUpdate()
+        {
+            if (count <= 0)
+            {
+                inView_ = -1;
+                return;
+            }
+            int index = ItemInView();
+            if (index != inView_)
+            {
+                focus = index;
+            }
+        }
+
+        /// <summary>The row the scroll of the panel above the list has brought to the top.</summary>
+        private int ItemInView()
+        {
+            UIPanel panel = GetComponentInParent<UIPanel>();
+            float row = itemSize.y + spacing.y;
+            if (panel == null || row <= 0f)
+            {
+                return 0;
+            }
+            return Mathf.Clamp(Mathf.RoundToInt(-panel.Offset.y / row), 0, count - 1);
         }
     }
 
