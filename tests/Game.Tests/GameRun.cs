@@ -61,6 +61,8 @@ public sealed class GameRun : IDisposable
 
     public void Click(string name)
     {
+        // A finger lands between frames, after the screen it sees was drawn.
+        Engine.Frame(1f / 30f);
         GameObject go = UITouch.FindTopmost(name);
         Assert.True(go != null && UITouch.Click(go), UITouch.lastReport);
         Engine.Frame(1f / 30f);
@@ -76,6 +78,7 @@ public sealed class GameRun : IDisposable
     /// <summary>Drags the shown node onto the other one, as a finger would.</summary>
     public void Drag(string from, string to)
     {
+        Engine.Frame(1f / 30f);
         GameObject a = UITouch.FindTopmost(from);
         Assert.True(a != null, UITouch.lastReport);
         GameObject b = UITouch.FindTopmost(to);
@@ -116,6 +119,7 @@ public sealed class GameRun : IDisposable
         RunUntil(() => Top == "selectserver");
         Click("StartBtn");
         RunUntil(() => Top == "chrome");
+        Engine.Frame(1f / 30f);
     }
 
     private static void LoadScene()

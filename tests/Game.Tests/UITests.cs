@@ -74,10 +74,12 @@ public class UITests : IDisposable
         UIGrid grid = (UIGrid)menu.GetUINode("Menu_List");
 
         UICustomListLink.Link<NameItemLink>(grid, "items", "list");
+        Engine.Frame(0.1f);
         Assert.Equal(3, grid.count);
         Assert.Equal("b", ((UILabel)screens.GetUINode("Menu_List[1]:Menu_Desc")).text);
 
         store.SetValue("list", JArray.Parse("[{'name':'z'}]"));
+        Engine.Frame(0.1f);
         Assert.Equal(1, grid.count);
         Assert.Equal("z", ((UILabel)grid.GetItem(0).GetUINode("Menu_Desc")).text);
 

@@ -183,10 +183,19 @@ namespace FC.UI
                 {
                     dispatching_--;
                 }
-                FlushLists();
             }
             while (changedAgain_ && ++rounds < 2);
             changedAgain_ = false;
+        }
+
+        /// <summary>
+        /// The items of the lists a data change filled are linked at the end of the frame, once
+        /// the code that linked the list has set up what its items read (their parent, callbacks,
+        /// listeners), or when the list's screen is shown.
+        /// </summary>
+        protected virtual void LateUpdate()
+        {
+            FlushLists();
         }
 
         private void FlushLists()
