@@ -5,7 +5,9 @@ using UnityEngine;
 /// <summary>
 /// The arena lobby, entered from home (GameStateChrome.GotoArena): the arena tickets the player
 /// holds, the arena tournament's rewards, and the arena party (MainParty with the ARENA deck)
-/// from the side menu. The arena tutorial (FTE stage 5) starts when it is entered. Arena fights
+/// from the side menu. The arena tutorial (FTE stage 5) starts when it is entered. The side
+/// menu's challenge asks for an arena opponent (GameStateVersus.BattleVersusPVP, getVSInfo with the
+/// tournament as the big arena and no opponent chosen, so the server matches one); arena fights
 /// (Versus, Battle, PVPResult) come back to it.
 /// </summary>
 public class GameStateArenaLobby : GameState
@@ -62,6 +64,7 @@ public class GameStateArenaLobby : GameState
     private void SetMenuAndBackground()
     {
         GameStateMenu.MenuData menuData = new GameStateMenu.MenuData();
+        menuData.AddMenuItem("battle", "sidebar.arena.challenge", null, OnClickChallenge);
         menuData.AddMenuItem("party", "sidebar.chrome.party", null, OnClickParty);
         menuData.AddMenuItem("back", "sidebar.common.back", "GotoChrome");
         menuData.bShowBuyGems = true;
@@ -77,6 +80,11 @@ public class GameStateArenaLobby : GameState
         {
             ticketNode.SetData(PropertyUtil.GetItemCount(PropertyUtil.arenaTicketID));
         }
+    }
+
+    private void OnClickChallenge(GameStateMenu.MenuDataItem item)
+    {
+        GameStateVersus.BattleVersusPVP(string.Empty, ArenaTournamentId, string.Empty);
     }
 
     private void OnClickParty(GameStateMenu.MenuDataItem item)

@@ -31,6 +31,12 @@ public class GameStateCardProfile : GameState
     /// <summary>Set by ShowCardProfile(object, bool): start the card profile tutorial once shown.</summary>
     private static bool beginGuide;
 
+    /// <summary>
+    /// Set by ShowCardProfile_Goto: the profile is the summon's result, so closing it ends the
+    /// tutorial's summon result step (FTE event "summonresult").
+    /// </summary>
+    private static bool summonResult;
+
     private UINode cardNode;
 
     public override string id
@@ -73,6 +79,7 @@ public class GameStateCardProfile : GameState
     /// </summary>
     public static void ShowCardProfile_Goto(CardProfileData data)
     {
+        summonResult = true;
         GameState.GotoState(StateName, data, false);
     }
 
@@ -162,20 +169,27 @@ public class GameStateCardProfile : GameState
         UnRegisterDataStore();
         cardNode = null;
         closeCallback = null;
+        summonResult = false;
     }
 
     /// <summary>
-    /// Pops first, so what the callback opens comes over the screen below.
+    /// Pops first, so what the callback opens comes over the screen below; the summon's result
+    /// then tells the tutorial it has been seen.
     /// </summary>
     private void OnClose(GameObject obj)
     {
         SoundHelper.PlaySFX("UI/Button/Tap", 1);
         FC.Action callback = closeCallback;
         closeCallback = null;
+        bool wasSummonResult = summonResult;
         PopState();
         if (callback != null)
         {
             callback();
+        }
+        if (wasSummonResult)
+        {
+            SendEvent(GameStateFTE.FTE_Event, "summonresult");
         }
     }
 }

@@ -133,17 +133,21 @@ public class GameStateChrome : GameState
         GameStateEventCenter.ReqEventCenter(true, true, true);
     }
 
+    /// <summary>
+    /// The sidebar's first entries are where the tutorial's steps point at home (GameStateFTE):
+    /// Menu_List[0] summon, [1] quest, [2] party, [4] arena.
+    /// </summary>
     private void SetMenuAndBackground()
     {
         GameStateMenu.MenuData menuData = new GameStateMenu.MenuData();
+        menuData.AddMenuItem("summon", "sidebar.chrome.summon", "GotoSummon");
         menuData.AddMenuItem("quest", "sidebar.chrome.quest", "GotoQuest");
         menuData.AddMenuItem("party", "sidebar.chrome.party", "GotoParty");
-        menuData.AddMenuItem("summon", "sidebar.chrome.summon", "GotoSummon");
         menuData.AddMenuItem("upgrade", "sidebar.chrome.upgrade", "GotoUpgrade");
+        menuData.AddMenuItem("arena", "sidebar.chrome.arena", null, OnModule);
         menuData.AddMenuItem("inventory", "sidebar.chrome.inventory", "GotoInventory");
         menuData.AddMenuItem("shop", "sidebar.chrome.shop", "GotoShop");
         menuData.AddMenuItem("guild", "sidebar.chrome.guild", null, OnModule);
-        menuData.AddMenuItem("arena", "sidebar.chrome.arena", null, OnModule);
         menuData.AddMenuItem("mail", "sidebar.chrome.mail", null, OnModule);
         menuData.AddMenuItem("settings", "sidebar.chrome.settings", null, OnModule);
         menuData.AddMenuItem("help", "sidebar.chrome.help", "GotoHelp");

@@ -42,6 +42,37 @@ namespace FC
         {
         }
 
+        /// <summary>
+        /// A prefab that holds UI nodes the code looks up (such as the versus stones' stat panels) is
+        /// built from the layout of the same path in the layout folder (Resources/ui/&lt;path&gt;.json).
+        /// Like a prefab asset it is not in the scene: it lies active under an inactive holder, so
+        /// the copies Instantiate makes of it are active. Null when there is no such layout.
+        /// </summary>
+        private static GameObject LoadUIPrefab(string path)
+        {
+            FC.UI.ScreensManager screens = FC.UI.ScreensManager.Instance;
+            if (screens == null || !screens.HasLayout(path))
+            {
+                return null;
+            }
+            if (prefabHolder_ == null)
+            {
+                prefabHolder_ = new GameObject("UIPrefabs");
+                prefabHolder_.SetActive(false);
+                UnityEngine.Object.DontDestroyOnLoad(prefabHolder_);
+            }
+            FC.UI.UINode node = screens.CreateLayout(path, prefabHolder_.transform);
+            if (node == null)
+            {
+                return null;
+            }
+            node.gameObject.name = Path.GetFileName(path);
+            node.gameObject.SetActive(true);
+            return node.gameObject;
+        }
+
+        private static GameObject prefabHolder_;
+
         private static UnityEngine.Object Load(string path, Type type)
         {
             if (type == typeof(TextAsset))
@@ -51,7 +82,8 @@ namespace FC
             }
             if (type == typeof(GameObject) || type == typeof(UnityEngine.Object))
             {
-                return new GameObject(Path.GetFileName(path));
+                GameObject prefab = LoadUIPrefab(path);
+                return prefab != null ? prefab : new GameObject(Path.GetFileName(path));
             }
             UnityEngine.Object art = (UnityEngine.Object)Activator.CreateInstance(type);
             art.name = Path.GetFileName(path);

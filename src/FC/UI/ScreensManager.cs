@@ -76,6 +76,17 @@ namespace FC.UI
             return screen;
         }
 
+        /// <summary>True when there is a layout of that name (a shared name or a file in the layout folder).</summary>
+        public bool HasLayout(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                return false;
+            }
+            string folder = string.IsNullOrEmpty(config_.layoutFolder) ? "ui" : config_.layoutFolder;
+            return FC.Assets.LoadText(folder + "/" + builder_.FileOf(name)) != null;
+        }
+
         /// <summary>Builds a layout (a sub-layout or item) by name under parent, inactive.</summary>
         public UINode CreateLayout(string name, Transform parent)
         {
