@@ -20,6 +20,7 @@ public class ArenaTests
 
             game.Click("RewardBtn");
             game.RunUntil(() => game.Top == "TournamentReward" && UITouch.FindTopmost("RankTip") != null);
+            game.Wait(0.1f);
             string shown = ScreensManager.Instance.Describe();
             Assert.Contains("RankTip: \"pvp.rewards.tab.rank  1 - 10\"", shown);
             Assert.Contains("itemNum: \"X50\"", shown);

@@ -10,7 +10,7 @@ public class InventoryTests
     {
         GameRun game = new GameRun();
         game.LogIn();
-        game.Click("Menu_List[4]");
+        game.Click("Menu_List[5]");
         game.RunUntil(() => game.Text("iv_item_root[2]/itemNum") == "X3");
         return game;
     }

@@ -12,7 +12,7 @@ public class PartyTests
     {
         GameRun game = new GameRun();
         game.LogIn();
-        game.Click("Menu_List[1]", "MainParty");
+        game.Click("Menu_List[2]", "MainParty");
         return game;
     }
 

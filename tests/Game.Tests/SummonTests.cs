@@ -21,7 +21,7 @@ public class SummonTests
         }
         GameRun game = new GameRun(player == null ? new string[0] : new[] { Path.Combine(dir, "stubs", "GameServer", "players", player) });
         game.LogIn();
-        game.Click("Menu_List[2]");
+        game.Click("Menu_List[0]");
         game.RunUntil(() => game.Text("SummonItemGrid[0]/ID_Cost") != null);
         return game;
     }
