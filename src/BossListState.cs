@@ -28,13 +28,15 @@ public class BossItemLink : UIDataLink
 	private bool mCanBattle = true;
 
 	/// <summary>
-	/// The setter reads mParent.bossCount, so mParent must be assigned before index. It calls
-	/// OnItemClick only for the last row, e.g. index 4 when bossCount is 5.
+	/// The setter reads mParent.bossCount. It calls OnItemClick only for the last row, e.g. index
+	/// 4 when bossCount is 5. Rows linked while BossListLink.Link syncs a filled store have no
+	/// parent yet (the state sets it after Link returns); they get it when the list is linked again
+	/// with the getBossList reply.
 	/// </summary>
 	public int index{
 		set{
 			mIndex = value;
-			if(value + 1 == mParent.bossCount)
+			if(mParent != null && value + 1 == mParent.bossCount)
 			{
 				OnItemClick(gameObject);
 			}
