@@ -28,15 +28,13 @@ public class BossItemLink : UIDataLink
 	private bool mCanBattle = true;
 
 	/// <summary>
-	/// The setter reads mParent.bossCount. It calls OnItemClick only for the last row, e.g. index
-	/// 4 when bossCount is 5. Rows linked while BossListLink.Link syncs a filled store have no
-	/// parent yet (the state sets it after Link returns); they get it when the list is linked again
-	/// with the getBossList reply.
+	/// The setter reads mParent.bossCount, so mParent must be assigned before index. It calls
+	/// OnItemClick only for the last row, e.g. index 4 when bossCount is 5.
 	/// </summary>
 	public int index{
 		set{
 			mIndex = value;
-			if(mParent != null && value + 1 == mParent.bossCount)
+			if(value + 1 == mParent.bossCount)
 			{
 				OnItemClick(gameObject);
 			}

@@ -361,6 +361,7 @@ class QuestMainState : GameState
             mStep = QuestStep.QS_SHOW_ONE_MAP;
         }
 
+        GetDataStore(DataStore_CityEventArea).SetValue(string.Empty, data);
         if (isShow)
         {
             LevelListDataLink.Link(mAreaNode, DataStore_CityEventArea, "areas");
@@ -380,9 +381,6 @@ class QuestMainState : GameState
             }
             SetMenu2();
         }
-        // As for a normal area, the links are set up before the data is stored, so the level rows
-        // pick up the city event's enter-level callback.
-        GetDataStore(DataStore_CityEventArea).SetValue(string.Empty, data);
 
         return true;
     }

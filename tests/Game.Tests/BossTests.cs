@@ -29,6 +29,7 @@ public class BossTests
 
             game.Click("bossdetail");
             game.RunUntil(() => game.Top == "bossdamagerank");
+            game.Wait(0.1f);
             Assert.Equal("201", game.server.Requests.Last(r => r.Id == "questBossRankList").Fields["battleId"]);
             Assert.Contains("FinderValue: \"Bran\"", QuestTests.Shown());
             Assert.Contains("DamageValue: \"340\"", QuestTests.Shown());

@@ -32,7 +32,7 @@ public class QuestTests
         QuestEventMgr.Instance.contex = null;
         game.LogIn();
         object loginMaps = Contents("mapList");
-        game.Click("Menu_List[0]");
+        game.Click("Menu_List[1]");
         game.RunUntil(() => game.Top == "questmain" && Contents("mapList") != loginMaps);
         game.Click("questCities[" + city + "]/response_area");
         game.RunUntil(() => Shown().Contains(city == 0 ? "quest_level_101" : "quest_level_1101"));
