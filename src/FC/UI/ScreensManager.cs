@@ -307,6 +307,11 @@ namespace FC.UI
                     text.Append(mark).Append(' ');
                 }
                 text.Append(go.name);
+                UICheckBox box = node as UICheckBox;
+                if (box != null)
+                {
+                    text.Append(box.isChecked ? " [x]" : " [ ]");
+                }
                 string shown = TextOf(go);
                 if (!string.IsNullOrEmpty(shown))
                 {

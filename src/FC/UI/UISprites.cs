@@ -159,15 +159,33 @@ namespace FC.UI
     }
 
     /// <summary>
-    /// A box that a touch checks and unchecks.
+    /// A box that a touch checks and unchecks. Boxes of one screen that share a group name are a
+    /// radio group: a touch checks its box and unchecks the others of the group.
     /// </summary>
     public class UICheckBox : UIWidget
     {
         public bool isChecked;
 
+        /// <summary>The radio group's name; empty for a box of its own.</summary>
+        public string group = string.Empty;
+
         private void OnClick()
         {
-            isChecked = !isChecked;
+            if (string.IsNullOrEmpty(group))
+            {
+                isChecked = !isChecked;
+                return;
+            }
+            UIScreen screen = GetComponentInParent<UIScreen>();
+            Transform root = screen != null ? screen.transform : transform.root;
+            foreach (UICheckBox box in root.GetComponentsInChildren<UICheckBox>(true))
+            {
+                if (box.group == group)
+                {
+                    box.isChecked = false;
+                }
+            }
+            isChecked = true;
         }
 
         public override void SetData(object data)
