@@ -47,6 +47,10 @@ public class GameStateLogin : GameState
         KID.naid = naid;
         KID.uid = uid;
         KID.access_token = data.Value<string>("token");
+        // The reply brought the design data and cards afresh, so what was built from the last
+        // ones is dropped.
+        GDSUtil.ClearData();
+        PartyUtil.ClearData();
         AppMgr.Instance.StartOTACheck();
 
         GameStateFTE fte = GetState(GameStateFTE.StateName) as GameStateFTE;

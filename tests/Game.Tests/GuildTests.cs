@@ -25,7 +25,7 @@ public class GuildTests
     private static void OpenGuild(GameRun game, string shows)
     {
         game.LogIn();
-        Touch(game, "Menu_List[6]", shows);
+        Touch(game, "Menu_List[7]", shows);
     }
 
     /// <summary>Touches the node and runs frames until the screens show the text.</summary>
@@ -33,6 +33,7 @@ public class GuildTests
     {
         game.Click(name);
         game.RunUntil(() => Shown.Contains(shows) && !Shown.Contains("[connecting]"));
+        game.Wait(0.1f);
     }
 
     private static void Type(string name, string text)
@@ -209,6 +210,7 @@ public class GuildTests
         {
             OpenGuild(game, "[GuildMain]");
             Touch(game, "mp_editCrestBtn", "[GuildEditCrest]");
+            game.RunUntil(() => UITouch.FindTopmost("EmblemList[1]") != null);
             game.Click("EmblemList[1]");
             game.Click("ShapeList[1]");
             Assert.Contains("GemNum: \"200\"", Shown);
