@@ -16,7 +16,7 @@ public class PlayerInfoTests
         using (GameRun game = new GameRun())
         {
             game.LogIn();
-            Tap(game, "Menu_List[6]");
+            Tap(game, "Menu_List[7]");
             game.RunUntil(() => game.Top == "GuildMain");
             Tap(game, "MembersBtn");
             game.RunUntil(() => Shows("PlayerName: \"Bran\""));
@@ -86,7 +86,7 @@ public class PlayerInfoTests
     private static void OpenWorldChange(GameRun game)
     {
         game.LogIn();
-        Tap(game, "Menu_List[0]");
+        Tap(game, "Menu_List[1]");
         game.RunUntil(() => game.Top == "questmain" && Shows("city_item_label: \"Wolf Hunt\""));
         Tap(game, "questCities[1]/response_area");
         game.RunUntil(() => Shows("\"sidebar.cityevent.rank\""));
@@ -97,5 +97,6 @@ public class PlayerInfoTests
         Assert.True(Shows("PlayerInfo_Realm: \"world.name.1\""));
         Tap(game, "worldChangeBtn");
         game.RunUntil(() => game.Top == "WorldChange" && Shows("WorldChangeItem"));
+        game.Wait(0.1f);
     }
 }

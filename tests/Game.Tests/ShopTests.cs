@@ -15,7 +15,7 @@ public class ShopTests
         using (GameRun game = new GameRun())
         {
             game.LogIn();
-            Tap(game, "Menu_List[5]");
+            Tap(game, "Menu_List[6]");
             game.RunUntil(() => game.Top == "shop" && Shows("ItemName: \"item.name.4\""));
             Assert.Equal("3", Label("ShopItemList[2]/CurItemNum"));
 
@@ -34,7 +34,7 @@ public class ShopTests
         using (GameRun game = new GameRun())
         {
             game.LogIn();
-            Tap(game, "Menu_List[5]");
+            Tap(game, "Menu_List[6]");
             game.RunUntil(() => game.Top == "shop" && Shows("ItemName: \"item.name.30\""));
             for (int i = 0; i < 3; i++)
             {
