@@ -324,7 +324,7 @@ public class AppMgr : MonoBehaviour, IActionHandler {
             // params is optional, so the localized error text gets null arguments when it is
             // missing.
             if ( data.SelectToken("params") != null ) {
-                parms = data.Value<string[]>("params");
+                parms = data["params"].ToObject<string[]>();
             }
             ShowErrorDialog(StringUtil.GetString("error."+code, parms), 
                 string.Empty, 

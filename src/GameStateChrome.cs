@@ -11,7 +11,8 @@ using FC.UI;
 /// <summary>
 /// Home: the lobby scene with the quest party's leader figures, the player's header, the event
 /// center button and the sidebar menu to every module. The guild entry asks the server for the
-/// player's guild and opens the guild screen, or the guild gate when the player has none.
+/// player's guild and opens the guild screen, or the guild gate when the player has none. The back
+/// key here asks to quit (EscapeResponseManager).
 /// </summary>
 public class GameStateChrome : GameState
 {
@@ -46,6 +47,8 @@ public class GameStateChrome : GameState
 
         Coroutines.Run(LoadScene(SceneName, OnSceneStart));
         GameStateEventCenter.ReqEventCenter(false, false);
+        // The back key on home asks to quit; the manager that answers it is there from home on.
+        EscapeResponseManager.CreateInstance();
     }
 
     protected override void OnShow()

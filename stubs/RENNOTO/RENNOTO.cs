@@ -1,10 +1,20 @@
 // Stand-in for the RENNOTO OTA / asset-bundle download library: CoreOTA, KFileMgr, KFile, Node<T>.
-// It downloads nothing: all content counts as built in. Load<TextAsset> reads
-// <AppContext.BaseDirectory>/Resources/<path>.json (or .txt); other asset types load as null.
+// It downloads nothing: all content counts as built in, served from the program's own
+// <AppContext.BaseDirectory>/Resources folder. Load<TextAsset> reads <path>.json (or .txt);
+// Load<GameObject> (or of a component type) gives the prefab that the file <path>.json describes;
+// other asset types (textures...) load as null.
+//
+// A prefab file is a GameObject tree: {"name": ..., "components": [...], "children": [...]}. A
+// component is a type name (full or short, looked up among the loaded assemblies, as the engine
+// finds a prefab's scripts) or {"type": name, <public field or property>: value, ...}. Prefabs are
+// kept, active, under an inactive holder object (like assets, they are not in the scene), so the
+// caller's Instantiate makes the live copy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 namespace RENNOTO
@@ -101,7 +111,8 @@ namespace RENNOTO
             yield break;
         }
 
-        // Sets result.data: a TextAsset from Resources/<path>.json or .txt, else null.
+        // Sets result.data: a TextAsset from Resources/<path>.json or .txt; the prefab of
+        // Resources/<path>.json (or its component of type T); else null.
         public IEnumerator Load<T>(string path, string version, Node<T> result)
         {
             object asset = null;
@@ -111,10 +122,112 @@ namespace RENNOTO
                 if (text != null)
                     asset = new TextAsset(text);
             }
+            else if (typeof(T) == typeof(GameObject) || typeof(Component).IsAssignableFrom(typeof(T)))
+            {
+                GameObject prefab = LoadPrefab(path);
+                if (prefab != null)
+                    asset = typeof(T) == typeof(GameObject) ? prefab : (object)prefab.GetComponent(typeof(T));
+            }
             result.data = (T)asset;
             if (asset == null && loadFaildAction != null)
                 loadFaildAction(path);
             yield break;
+        }
+
+        private static GameObject prefabHolder;
+        private static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+
+        // The prefab of the file, built once (again after the engine has destroyed it).
+        private static GameObject LoadPrefab(string path)
+        {
+            GameObject prefab;
+            if (prefabs.TryGetValue(path, out prefab) && prefab != null)
+                return prefab;
+            string text = ReadResourceText(path);
+            if (text == null)
+                return null;
+            if (prefabHolder == null)
+            {
+                prefabHolder = new GameObject("OTA prefabs");
+                prefabHolder.SetActive(false);
+                UnityEngine.Object.DontDestroyOnLoad(prefabHolder);
+            }
+            prefab = BuildPrefab(JObject.Parse(text), prefabHolder.transform);
+            prefabs[path] = prefab;
+            return prefab;
+        }
+
+        private static GameObject BuildPrefab(JObject json, Transform parent)
+        {
+            GameObject go = new GameObject((string)json["name"] ?? "prefab");
+            go.transform.SetParent(parent, false);
+            if (json["components"] is JArray components)
+                foreach (JToken c in components)
+                    AddComponent(go, c);
+            if (json["children"] is JArray children)
+                foreach (JToken child in children)
+                    if (child is JObject childJson)
+                        BuildPrefab(childJson, go.transform);
+            return go;
+        }
+
+        private static void AddComponent(GameObject go, JToken spec)
+        {
+            JObject json = spec as JObject;
+            string typeName = json != null ? (string)json["type"] : (string)spec;
+            Type type = FindComponentType(typeName);
+            if (type == null)
+            {
+                Debug.LogError($"OTA prefab '{go.name}': no component type '{typeName}'");
+                return;
+            }
+            Component component = go.GetComponent(type);
+            if (component == null)
+                component = go.AddComponent(type);
+            if (json == null)
+                return;
+            foreach (JProperty p in json.Properties())
+            {
+                if (p.Name == "type")
+                    continue;
+                PropertyInfo prop = type.GetProperty(p.Name, BindingFlags.Public | BindingFlags.Instance);
+                FieldInfo field = type.GetField(p.Name, BindingFlags.Public | BindingFlags.Instance);
+                if (prop != null && prop.CanWrite)
+                    prop.SetValue(component, p.Value.ToObject(prop.PropertyType));
+                else if (field != null)
+                    field.SetValue(component, p.Value.ToObject(field.FieldType));
+                else
+                    Debug.LogWarning($"OTA prefab '{go.name}': {type.Name} has no member '{p.Name}'");
+            }
+        }
+
+        private static Type FindComponentType(string name)
+        {
+            if (string.IsNullOrEmpty(name))
+                return null;
+            Type byName = null;
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException e)
+                {
+                    types = e.Types;
+                }
+                foreach (Type t in types)
+                {
+                    if (t == null || t.IsAbstract || !typeof(Component).IsAssignableFrom(t))
+                        continue;
+                    if (t.FullName == name)
+                        return t;
+                    if (byName == null && t.Name == name)
+                        byName = t;
+                }
+            }
+            return byName;
         }
 
         private static string ReadResourceText(string path)

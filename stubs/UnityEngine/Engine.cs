@@ -25,6 +25,7 @@ namespace UnityEngine
         static readonly object sync = new();
         static readonly List<GameObject> gameObjects = new();
         static readonly List<MonoBehaviour> behaviours = new();
+        static readonly List<Animator> animators = new();
         static readonly List<PendingInvoke> invokes = new();
         static readonly List<(Object target, double at)> pendingDestroys = new();
         static readonly Dictionary<(Type, string, Type), MethodInfo> methodCache = new();
@@ -43,8 +44,8 @@ namespace UnityEngine
         // ---------------------------------------------------------------- the frame loop
 
         /// <summary>
-        /// One frame: advances Time, calls Start where needed, Update, due Invokes, LateUpdate, then runs
-        /// the deferred Destroys and a pending LoadLevel.
+        /// One frame: advances Time, calls Start where needed, Update, moves the Animators, due Invokes,
+        /// LateUpdate, then runs the deferred Destroys and a pending LoadLevel.
         /// </summary>
         public static void Frame(float deltaTime)
         {
@@ -59,6 +60,8 @@ namespace UnityEngine
                 if (!b.started) CallStart(b);
                 if (b.live) Call(b, "Update");
             }
+            foreach (Animator a in SnapshotAnimators())
+                if (!a.destroyed) a.Advance(Time.deltaTime);
             RunInvokes();
             foreach (MonoBehaviour b in snapshot)
                 if (b.live && b.started) Call(b, "LateUpdate");
@@ -104,6 +107,7 @@ namespace UnityEngine
             {
                 gameObjects.Clear();
                 behaviours.Clear();
+                animators.Clear();
                 invokes.Clear();
                 pendingDestroys.Clear();
                 pendingLevel = null;
@@ -127,6 +131,16 @@ namespace UnityEngine
         internal static void RegisterBehaviour(MonoBehaviour b)
         {
             lock (sync) behaviours.Add(b);
+        }
+
+        internal static void RegisterAnimator(Animator a)
+        {
+            lock (sync) animators.Add(a);
+        }
+
+        static Animator[] SnapshotAnimators()
+        {
+            lock (sync) return animators.ToArray();
         }
 
         internal static GameObject[] SnapshotGameObjects()
@@ -247,6 +261,8 @@ namespace UnityEngine
                 CancelInvokes(b, null);
                 lock (sync) behaviours.Remove(b);
             }
+            if (c is Animator a)
+                lock (sync) animators.Remove(a);
             c.destroyed = true;
             c.gameObject?.components.Remove(c);
         }

@@ -97,6 +97,7 @@ namespace UnityEngine
                 Engine.RegisterBehaviour(mb);
                 Engine.Refresh(mb);
             }
+            if (component is Animator animator) Engine.RegisterAnimator(animator);
             return component;
         }
 

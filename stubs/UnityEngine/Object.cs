@@ -145,6 +145,7 @@ namespace UnityEngine
                         parentCopy?.children.Add(t);
                     }
                     if (copy is MonoBehaviour mb) Engine.RegisterBehaviour(mb);
+                    if (copy is Animator animator) Engine.RegisterAnimator(animator);
                     map[c] = copy;
                     copies.Add(copy);
                 }

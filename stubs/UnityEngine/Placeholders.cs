@@ -1,6 +1,7 @@
-// Stand-in for the UnityEngine engine API (part of the project's stubs): assets, art and animation
-// types as blank placeholders (nothing is drawn, nothing plays), yield instructions, attributes,
-// GUI and the Android bridge (there is no Android VM, so calls do nothing).
+// Stand-in for the UnityEngine engine API (part of the project's stubs): assets and art as blank
+// placeholders (nothing is drawn), the Animator playing blank clips (only time and clip events),
+// yield instructions, attributes, GUI and the Android bridge (there is no Android VM, so calls do
+// nothing).
 using System;
 using System.Collections.Generic;
 
@@ -56,22 +57,93 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        /// <summary>Always 1: in the stand-in every animation has already finished.</summary>
-        public float normalizedTime => 1f;
+        readonly float normalized;
+
+        internal AnimatorStateInfo(float normalized) => this.normalized = normalized;
+
+        /// <summary>The play head over the clip's length: past 1 once the clip has played through.</summary>
+        public float normalizedTime => normalized;
     }
 
-    /// <summary>Nothing plays.</summary>
+    /// <summary>An event of a clip: the function sent to the animated object when the play head passes time (seconds).</summary>
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+    }
+
+    /// <summary>A blank clip: nothing moves. Stand-in only: its length is data (there are no curves to measure).</summary>
+    public class AnimationClip : Object
+    {
+        public float length = 1f;
+        public AnimationEvent[] events;
+    }
+
+    /// <summary>
+    /// Plays blank clips. Play puts the play head on a state (the clip of that name in clips, a blank
+    /// clip of 1 second when there is none); each frame it moves by the frame's time times speed while
+    /// the Animator is enabled and its object active, and the clip's events are sent to the object as
+    /// the head passes them. Parameters (SetInteger...) drive no transitions.
+    /// </summary>
     public class Animator : Behaviour
     {
+        /// <summary>Stand-in only: the clips of the Animator's controller, named by the state that plays them (a prefab file lists them).</summary>
+        public AnimationClip[] clips;
+
         public float speed { get; set; } = 1f;
 
-        public void Play(string stateName) { }
-        public void Play(string stateName, int layer, float normalizedTime) { }
-        public void Rebind() { }
+        string state;
+        float head;
+
+        /// <summary>From the start when another state is playing, else where it is.</summary>
+        public void Play(string stateName)
+        {
+            if (stateName != state) Play(stateName, 0, 0f);
+        }
+
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            state = stateName;
+            head = normalizedTime * Length();
+        }
+
+        /// <summary>Back to the default state: nothing playing.</summary>
+        public void Rebind()
+        {
+            state = null;
+            head = 0f;
+        }
+
         public void SetInteger(string name, int value) { }
         public void SetBool(string name, bool value) { }
         public void SetTrigger(string name) { }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new();
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new(head / Length());
+
+        AnimationClip Clip()
+        {
+            if (clips != null)
+                foreach (AnimationClip c in clips)
+                    if (c != null && c.name == state) return c;
+            return null;
+        }
+
+        float Length()
+        {
+            AnimationClip clip = Clip();
+            return clip != null && clip.length > 0f ? clip.length : 1f;
+        }
+
+        /// <summary>Called by Engine.Frame after the scripts' Update.</summary>
+        internal void Advance(float deltaTime)
+        {
+            if (state == null || !enabled || gameObject == null || !gameObject.activeInHierarchy) return;
+            float from = head;
+            head += deltaTime * speed;
+            AnimationClip clip = Clip();
+            if (clip?.events == null) return;
+            foreach (AnimationEvent e in (AnimationEvent[])clip.events.Clone())
+                if (e.time > from && e.time <= head) gameObject.SendMessage(e.functionName, SendMessageOptions.DontRequireReceiver);
+        }
     }
 
     public struct Keyframe

@@ -66,6 +66,14 @@ public sealed class GameRun : IDisposable
         Engine.Frame(1f / 30f);
     }
 
+    /// <summary>Quits the program and starts it again: the engine starts afresh, the PlayerPrefs file and the server stay.</summary>
+    public void Restart()
+    {
+        Engine.Reset();
+        Engine.SceneLoader = level => LoadScene();
+        LoadScene();
+    }
+
     /// <summary>From the program's start through server select and login to home.</summary>
     public void LogIn()
     {

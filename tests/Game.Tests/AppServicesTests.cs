@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using FC;
+using FC.UI;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Job 24: what the app does when the server demands it (logic error, restart, maintenance, forced
+/// upgrade: variant players whose event center reply at home carries the demand), on a transport
+/// failure, on the back key at home and on a resume a day after login.
+/// </summary>
+[Collection("Engine")]
+public class AppServicesTests
+{
+    private static GameRun Player(string name)
+    {
+        return new GameRun(Path.Combine(AppContext.BaseDirectory, "players", name));
+    }
+
+    private static void LogInWithStrings(GameRun game, string strings)
+    {
+        game.RunUntil(() => game.Top == "selectserver");
+        Facade.Instance.dataStoreManager.SetValue<string>("string", string.Empty, strings);
+        game.Click("StartBtn");
+        game.RunUntil(() => game.Top == "confirmDialoge");
+    }
+
+    [Fact]
+    public void AServerLogicErrorShowsItsTextWithItsParamsAndOkCarriesOn()
+    {
+        using (GameRun game = Player("servererror"))
+        {
+            LogInWithStrings(game, "{\"error\": {\"7\": \"No {0} left\"}}");
+
+            Assert.Contains("ConfirmDialoge_Desc: \"No gems left\"", ScreensManager.Instance.Describe());
+            game.Click("ButtonOK");
+            Assert.Equal("chrome", game.Top);
+        }
+    }
+
+    [Fact]
+    public void ARestartDemandRestartsTheGameOnOk()
+    {
+        using (GameRun game = Player("restart"))
+        {
+            game.LogIn();
+            game.RunUntil(() => game.Top == "confirmDialoge");
+            Assert.Contains("game.restart.configchange", ScreensManager.Instance.Describe());
+
+            game.Click("ButtonOK");
+            game.RunUntil(() => game.Top == "selectserver");
+        }
+    }
+
+    [Fact]
+    public void AForcedUpgradeCannotBeDismissed()
+    {
+        using (GameRun game = Player("upgrade"))
+        {
+            game.LogIn();
+            game.RunUntil(() => game.Top == "confirmDialoge");
+            Assert.Contains("game.restart.forceupgrade", ScreensManager.Instance.Describe());
+
+            game.Click("ButtonOK");
+            Assert.Equal("confirmDialoge", game.Top);
+        }
+    }
+
+    [Fact]
+    public void MaintenanceCountsDownWithoutButtonsThenRestarts()
+    {
+        using (GameRun game = Player("maintenance"))
+        {
+            LogInWithStrings(game, "{\"game\": {\"maintainance\": \"Back in {0}\"}}");
+            // Ten seconds left (nine and a bit, as float time has it).
+            Assert.Matches("\"Back in 00:00:(10|09)\"", ScreensManager.Instance.Describe());
+            Assert.DoesNotContain("ButtonOK", ScreensManager.Instance.Describe());
+
+            game.Wait(5.25f);
+            Assert.Matches("\"Back in 00:00:0[45]\"", ScreensManager.Instance.Describe());
+            game.RunUntil(() => game.Top == "selectserver");
+        }
+    }
+
+    [Fact]
+    public void ATransportFailureOffersARetryThatSendsTheRequestAgain()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.LogIn();
+            int port = game.server.Port;
+            game.server.Stop();
+            game.Click("EventCenterBtn");
+            game.RunUntil(() => game.Top == "confirmDialoge");
+            Assert.Contains("common.network.retry", ScreensManager.Instance.Describe());
+
+            game.server.Start(port);
+            game.Click("ButtonOK");
+            game.RunUntil(() => game.Top == "eventCenter");
+        }
+    }
+
+    [Fact]
+    public void TheBackKeyAtHomeAsksToQuit()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.LogIn();
+            Input.QueueKeyUp(KeyCode.Escape);
+            game.Wait(0.1f);
+            Assert.Contains("common.restartgame", ScreensManager.Instance.Describe());
+
+            game.Click("ButtonOK");
+            Assert.True(Engine.QuitRequested);
+        }
+    }
+
+    [Fact]
+    public void AResumeADayAfterLoginAsksToRestart()
+    {
+        using (GameRun game = new GameRun())
+        {
+            game.LogIn();
+            Engine.Pause(true);
+            Engine.Pause(false);
+            Assert.Equal("chrome", game.Top);
+
+            typeof(AppMgr).GetField("loginDTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(AppMgr.Instance, DateTime.Now.AddDays(-1));
+            Engine.Pause(true);
+            Engine.Pause(false);
+            game.Wait(0.1f);
+            Assert.Contains("game.restart.dayloop", ScreensManager.Instance.Describe());
+        }
+    }
+}
