@@ -8,10 +8,16 @@
 //   key <KeyCode>        presses and releases a key (e.g. "key Escape", the back key)
 //   wait <seconds>       runs frames for that long
 //   quit                 ends
+// Switches: --scene <Component> loads a game object with that component of the game (e.g. the
+// debug scene ChatUI) in place of `start`; --set <field>=<value> (repeatable) gives one of its
+// public fields a value before it starts, as a scene's inspector setting would.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using FC.UI;
 using UnityEngine;
@@ -20,8 +26,36 @@ public static class Program
 {
     const float FrameTime = 1f / 30f;
 
+    static Type sceneComponent = typeof(start);
+    static readonly List<KeyValuePair<string, string>> settings = new List<KeyValuePair<string, string>>();
+
     public static int Main(string[] args)
     {
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--scene" && i + 1 < args.Length)
+            {
+                string name = args[++i];
+                sceneComponent = typeof(start).Assembly.GetTypes().FirstOrDefault(t =>
+                    typeof(MonoBehaviour).IsAssignableFrom(t) && string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase));
+                if (sceneComponent == null)
+                {
+                    Console.Error.WriteLine("no component " + name + " in the game");
+                    return 2;
+                }
+            }
+            else if (args[i] == "--set" && i + 1 < args.Length && args[i + 1].Contains('='))
+            {
+                string[] pair = args[++i].Split('=', 2);
+                settings.Add(new KeyValuePair<string, string>(pair[0], pair[1]));
+            }
+            else
+            {
+                Console.Error.WriteLine("usage: Host [--scene <Component>] [--set <field>=<value>]...");
+                return 2;
+            }
+        }
+
         Engine.SceneLoader = level => LoadScene();
         LoadScene();
 
@@ -76,9 +110,20 @@ public static class Program
         return 0;
     }
 
+    /// <summary>The scene: a game object with `start`, or with the component --scene names and its --set fields.</summary>
     static void LoadScene()
     {
-        new GameObject("start").AddComponent<start>();
+        Component scene = new GameObject(sceneComponent.Name).AddComponent(sceneComponent);
+        foreach (KeyValuePair<string, string> setting in settings)
+        {
+            FieldInfo field = sceneComponent.GetField(setting.Key, BindingFlags.Public | BindingFlags.Instance);
+            if (field == null)
+            {
+                Console.WriteLine("  no public field " + setting.Key + " on " + sceneComponent.Name);
+                continue;
+            }
+            field.SetValue(scene, Convert.ChangeType(setting.Value, field.FieldType, CultureInfo.InvariantCulture));
+        }
     }
 
     static void Run(string[] words, string line)

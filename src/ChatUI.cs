@@ -21,6 +21,10 @@ public class ChatUI : BaseTest, IActionHandler
     
     public string TUID = string.Empty;
 
+    /// <summary>The chat server the harness connects to; a scene setting points it elsewhere.</summary>
+    public string host = "10.80.130.43";
+    public int port = 8090;
+
     private int msgCount = 0;
     
     private ChatSocket socket;
@@ -51,8 +55,8 @@ public class ChatUI : BaseTest, IActionHandler
         socket = new ChatSocket();
         socket.LoginString = JsonFx.Json.JsonWriter.Serialize(data);
 
-        socket.host = "10.80.130.43" ;
-        socket.port = 8090;
+        socket.host = host;
+        socket.port = port;
         
         socket.DEBUG = true;
         socket.handler = this;

@@ -2,7 +2,8 @@
 //   GameServer <httpPort=8080> [<chatPort>] [--replies <dir>]...
 // It serves the HTTP side (HttpStandIn) on 127.0.0.1:<httpPort>; port 0 picks a free port, printed at
 // start. Reply folders given with --replies are searched before the default folder next to the
-// program, so a run can choose another player. <chatPort> is for the chat relay (a second listener).
+// program, so a run can choose another player. With <chatPort> it also runs the chat relay (ChatRelay)
+// on 127.0.0.1:<chatPort>; the login reply tells the client 8081.
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -35,17 +36,18 @@ namespace GameServer
             http.Start(httpPort ?? 8080, replyDirs.ToArray());
             Console.WriteLine($"[server] http on 127.0.0.1:{http.Port}, replies from {string.Join(", ", http.ReplyDirs)}");
 
+            using var relay = new ChatRelay();
             if (chatPort is int chat)
             {
-                // The chat relay (ChatSocket's frames, notes/data_net.md §5) is a second listener
-                // started here on its own port; it is written separately.
-                Console.WriteLine($"[server] chat relay on 127.0.0.1:{chat}: not part of this build yet");
+                relay.Start(chat);
+                Console.WriteLine($"[server] chat relay on 127.0.0.1:{relay.Port}");
             }
 
             var stop = new ManualResetEventSlim();
             Console.CancelKeyPress += (_, e) => { e.Cancel = true; stop.Set(); };
             AppDomain.CurrentDomain.ProcessExit += (_, _) => stop.Set();
             stop.Wait();
+            relay.Stop();
             http.Stop();
             return 0;
         }

@@ -19,15 +19,20 @@ public sealed class GameRun : IDisposable
     public readonly HttpStandIn server = new HttpStandIn();
     private readonly IWebProxy proxyBefore = HttpClient.DefaultProxy;
 
-    public GameRun(params string[] replyDirs)
+    public GameRun(params string[] replyDirs) : this(LoadScene, replyDirs)
+    {
+    }
+
+    /// <summary>A run of another scene (e.g. a debug scene) in place of the one with start.</summary>
+    public GameRun(System.Action loadScene, params string[] replyDirs)
     {
         Engine.Reset();
         PlayerPrefs.FilePath = Path.Combine(Directory.CreateTempSubdirectory("prefs").FullName, "playerprefs.json");
         server.Log = TextWriter.Null;
         int port = server.Start(0, replyDirs);
         HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
-        Engine.SceneLoader = level => LoadScene();
-        LoadScene();
+        Engine.SceneLoader = level => loadScene();
+        loadScene();
     }
 
     public void Dispose()
