@@ -75,17 +75,7 @@ public class DeckColumnItemDataLink : DataLinkPortraitBase
     public void ShowHighLight(bool show)
     {
         highLight_ = show;
-        UINode node = node_ != null ? node_ : GetComponent<UINode>();
-        if (node == null)
-        {
-            return;
-        }
-        node.effect = show ? UINode.Effect.Shining : UINode.Effect.None;
-        UINode mark = node.GetUINode("slotHighLight");
-        if (mark != null)
-        {
-            mark.gameObject.SetActive(show);
-        }
+        ShowNodeHighLight(show, "slotHighLight");
     }
 
     /// <summary>The team table: the column of this slot starts following the finger.</summary>

@@ -37,13 +37,13 @@ public class DeckOptionItemDataLink : UIDataLink
         row.parameter = this;
         row.onClick = OnClickRow;
 
-        Show("optionName", option_ != null, DisplayName());
-        Show("optionHp", owned, owned ? (object)option_.totalHP : null);
-        Show("optionAtk", owned, owned ? (object)option_.totalATK : null);
-        Show("optionCost", owned, owned ? (object)option_.totalCost : null);
-        Show("optionRank", owned && option_.deck != null, owned ? option_.rank : null);
-        Show("optionBuy", option_ != null && option_.isTemp, null);
-        Show("optionBuyCost", option_ != null && option_.isTemp, option_ != null ? (object)option_.isTempCost : null);
+        ShowNode("optionName", option_ != null, DisplayName());
+        ShowNode("optionHp", owned, owned ? (object)option_.totalHP : null);
+        ShowNode("optionAtk", owned, owned ? (object)option_.totalATK : null);
+        ShowNode("optionCost", owned, owned ? (object)option_.totalCost : null);
+        ShowNode("optionRank", owned && option_.deck != null, owned ? option_.rank : null);
+        ShowNode("optionBuy", option_ != null && option_.isTemp, null);
+        ShowNode("optionBuyCost", option_ != null && option_.isTemp, option_ != null ? (object)option_.isTempCost : null);
 
         UINode leader = node_.GetUINode("optionLeader");
         if (leader != null)
@@ -90,17 +90,7 @@ public class DeckOptionItemDataLink : UIDataLink
     public void ShowHighLight(bool show)
     {
         highLight_ = show;
-        UINode node = node_ != null ? node_ : GetComponent<UINode>();
-        if (node == null)
-        {
-            return;
-        }
-        node.effect = show ? UINode.Effect.Shining : UINode.Effect.None;
-        UINode mark = node.GetUINode("optionHighLight");
-        if (mark != null)
-        {
-            mark.gameObject.SetActive(show);
-        }
+        ShowNodeHighLight(show, "optionHighLight");
     }
 
     /// <summary>Opens the name input with the current name and gives it the keyboard.</summary>
@@ -158,20 +148,5 @@ public class DeckOptionItemDataLink : UIDataLink
             return option_.name;
         }
         return StringUtil.GetString("deck.option.name", GetIndex() + 1);
-    }
-
-    /// <summary>Shows or hides the node of that id, giving it the value when there is one.</summary>
-    private void Show(string id, bool shown, object value)
-    {
-        UINode node = node_.GetUINode(id);
-        if (node == null)
-        {
-            return;
-        }
-        node.gameObject.SetActive(shown);
-        if (shown && value != null)
-        {
-            node.SetData(value);
-        }
     }
 }

@@ -6,29 +6,14 @@ using FC.UI;
 /// of the enhance. The slot's card events (Event_OnClickCard, Event_OnDragStartCard,
 /// Event_OnDropCard with the card's GameObject) come out of this link's actions.
 /// </summary>
-public class EnhanceDetailDataLink : UIDataLink
+public class EnhanceDetailDataLink : EnhanceValuesDataLink
 {
-    private UILabel mLv;
-    private UILabel mHp;
-    private UILabel mAtk;
-    private UILabel mExp;
-    private UIProgressBar mExpBar;
     private UILabel mGold;
 
     /// <summary>Links the screen's preview panel to the store (its root).</summary>
     public static EnhanceDetailDataLink DataLink(UIScreen screen, string dsID)
     {
-        EnhanceDetailDataLink link = screen.GetComponent<EnhanceDetailDataLink>();
-        if (link == null)
-        {
-            link = screen.gameObject.AddComponent<EnhanceDetailDataLink>();
-        }
-        link.node_ = screen;
-        link.mLv = screen.GetUINode("EnhanceCard_Lv") as UILabel;
-        link.mHp = screen.GetUINode("EnhanceCard_Hp") as UILabel;
-        link.mAtk = screen.GetUINode("EnhanceCard_Atk") as UILabel;
-        link.mExp = screen.GetUINode("EnhanceCard_Exp") as UILabel;
-        link.mExpBar = screen.GetUINode("EnhanceCard_ExpBar") as UIProgressBar;
+        EnhanceDetailDataLink link = Attach<EnhanceDetailDataLink>(screen, "EnhanceCard_");
         link.mGold = screen.GetUINode("EnhanceCard_Gold") as UILabel;
 
         UINode baseCard = screen.GetUINode("EnhanceCard_BaseCard");
@@ -45,9 +30,7 @@ public class EnhanceDetailDataLink : UIDataLink
             UIDataLinkPortrait.Link(baseCard, dsID, "mainInfo");
         }
 
-        link.dataStoreID = dsID;
-        link.dataPath = string.Empty;
-        link.Sync();
+        link.LinkStore(dsID);
         return link;
     }
 
@@ -59,22 +42,9 @@ public class EnhanceDetailDataLink : UIDataLink
         {
             detail = new EnhanceCardDetail();
         }
-        SetText(mLv, detail.enhanceLv);
-        SetText(mHp, detail.enhanceHp);
-        SetText(mAtk, detail.enhanceAtk);
         SetText(mGold, detail.enhanceGold >= 0 ? detail.enhanceGold.ToString() : string.Empty);
-        SetText(mExp, detail.enhanceExp >= 0 ? detail.enhanceExp + "%" : string.Empty);
-        if (mExpBar != null)
-        {
-            mExpBar.SetProgress(detail.enhanceExp > 0 ? detail.enhanceExp / 100f : 0f);
-        }
-    }
-
-    private static void SetText(UILabel label, string text)
-    {
-        if (label != null)
-        {
-            label.text = text ?? string.Empty;
-        }
+        SetValues(detail.enhanceLv, detail.enhanceHp, detail.enhanceAtk,
+            detail.enhanceExp >= 0 ? detail.enhanceExp + "%" : string.Empty,
+            detail.enhanceExp > 0 ? detail.enhanceExp / 100f : 0f);
     }
 }

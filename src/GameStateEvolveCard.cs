@@ -43,14 +43,14 @@ public class GameStateEvolveCard : GameStateUpgradeBaseState
     protected override void RegisterDataStore()
     {
         base.RegisterDataStore();
-        CreateDataStoreClass<DataList<DeckItemVO>>("DataStoreSacrificeCards");
+        CreateDataStoreClass<DataList<DeckItemVO>>(DataStore_SacrificeCards);
         CreateDataStoreClass<GameStateEvolveResult.EvolveResultData>(DataStore_EvolveCards);
     }
 
     protected override void UnRegisterDataStore()
     {
         base.UnRegisterDataStore();
-        DeleteDataStore("DataStoreSacrificeCards");
+        DeleteDataStore(DataStore_SacrificeCards);
         DeleteDataStore(DataStore_EvolveCards);
     }
 
@@ -75,15 +75,9 @@ public class GameStateEvolveCard : GameStateUpgradeBaseState
         InitDataStore();
         UIScreen screen = CreateScreen(StateName);
 
-        UINode cardList = screen.GetUINode("CardList");
-        UICustomListLink listLink = UICustomListLink.Link<UIDataLinkPortrait>(cardList, "DataStoreSacrificeCards", "list");
-        listLink.actions.On<GameObject>("Event_OnClickCard", ShowCardDetail);
-        listLink.actions.On<GameObject>("Event_OnDragXStartCard", OnDragStartCard);
-        listLink.actions.On<GameObject>("Event_OnDropXCard", OnDropListCard);
-        (screen.GetUINode("uiCardListScrollBar") as UIScrollBar).SetDocumentTarget(cardList);
-
-        LinkPanelCard(screen.GetUINode("EvolveCard_Father"), "fatherCard");
-        LinkPanelCard(screen.GetUINode("EvolveCard_Mother"), "motherCard");
+        LinkCardList(screen, OnDropListCard);
+        LinkPanelCards(UIDataLinkPortrait.Link(screen.GetUINode("EvolveCard_Father"), DataStore_EvolveCards, "fatherCard"), OnDropPanelCard);
+        LinkPanelCards(UIDataLinkPortrait.Link(screen.GetUINode("EvolveCard_Mother"), DataStore_EvolveCards, "motherCard"), OnDropPanelCard);
         UIDataLinkPortrait newCard = UIDataLinkPortrait.Link(screen.GetUINode("EvolveCard_New"), DataStore_EvolveCards, "newCard");
         newCard.actions.On<GameObject>("Event_OnClickCard", ShowCardDetail);
 
@@ -100,14 +94,7 @@ public class GameStateEvolveCard : GameStateUpgradeBaseState
 
     protected override void OnShow()
     {
-        GameStateMenu.MenuData menuData = new GameStateMenu.MenuData();
-        menuData.AddMenuItem("sort", "sidebar.upgrade.sort", string.Empty, Sort, false, false, false);
-        menuData.AddMenuItem("enhance", "sidebar.upgrade.enhance", "GotoEnhanceCard", null, false, false, false);
-        menuData.AddMenuItem("sell", "sidebar.upgrade.sell", string.Empty, PushSell, false, false, false);
-        menuData.AddMenuItem("back", "sidebar.common.back", string.Empty, Back, false, false, false);
-        menuData.bShowBuyGems = true;
-        GameState.ActiveState("menu", menuData, true);
-        GameState.ActiveState("Background", "Art/Common/background/common_bg");
+        ShowSideMenu("sell", "sidebar.upgrade.sell", PushSell);
         base.OnShow();
     }
 
@@ -146,38 +133,21 @@ public class GameStateEvolveCard : GameStateUpgradeBaseState
         return token != null && token.Type == JTokenType.Object ? JSON.ParseObject<DeckItemVO>(token.ToString()) : null;
     }
 
-    /// <summary>A panel card: it shows the card at path, and dragging it off the panel takes it away.</summary>
-    private void LinkPanelCard(UINode node, string path)
-    {
-        UIDataLinkPortrait link = UIDataLinkPortrait.Link(node, DataStore_EvolveCards, path);
-        link.actions.On<GameObject>("Event_OnClickCard", ShowCardDetail);
-        link.actions.On<GameObject>("Event_OnDragStartCard", OnDragStartCard);
-        link.actions.On<GameObject>("Event_OnDropCard", OnDropPanelCard);
-    }
-
-    private void OnDragStartCard(GameObject obj)
-    {
-        SoundHelper.PlaySFX("UI/Piece/PickUp");
-        SetCursor(obj);
-    }
-
     /// <summary>
     /// A card of the list dropped on the panel becomes the father when there is none, else the
     /// mother; a card that does not fit says why.
     /// </summary>
     private void OnDropListCard(GameObject obj)
     {
-        DeckItemVO vo = UIEventListener.Get(obj).parameter as DeckItemVO;
-        ClearCursor(obj);
-        if (vo == null || !InCollision())
+        DeckItemVO vo = DroppedCard(obj, true);
+        if (vo == null)
         {
             return;
         }
         string error = evolveCards.fatherCard == null ? SetFather(vo) : SetMother(vo);
         if (error != null)
         {
-            SoundHelper.PlaySFX("UI/Error");
-            GameState.PushState("confirmDialoge", new ConfirmDialogeData(StringUtil.GetString(error), string.Empty, ConfirmDialogeData.ButtonFlag.OK));
+            ShowError(error);
             return;
         }
         SoundHelper.PlaySFX("UI/Piece/Place");
@@ -189,9 +159,8 @@ public class GameStateEvolveCard : GameStateUpgradeBaseState
     /// </summary>
     private void OnDropPanelCard(GameObject obj)
     {
-        DeckItemVO vo = UIEventListener.Get(obj).parameter as DeckItemVO;
-        ClearCursor(obj);
-        if (vo == null || InCollision())
+        DeckItemVO vo = DroppedCard(obj, false);
+        if (vo == null)
         {
             return;
         }
@@ -202,9 +171,7 @@ public class GameStateEvolveCard : GameStateUpgradeBaseState
             return;
         }
         evolveCards.motherCard = null;
-        sacrificeCards.list = GetCards();
-        ApplySort();
-        UpdateEvolveCards();
+        ListCards();
     }
 
     /// <summary>The card that evolves: one that has a next evolve. The list then holds its copies.</summary>
@@ -215,9 +182,7 @@ public class GameStateEvolveCard : GameStateUpgradeBaseState
             return "evolve.card.max";
         }
         evolveCards.fatherCard = vo;
-        sacrificeCards.list = GetCards();
-        ApplySort();
-        UpdateEvolveCards();
+        ListCards();
         return null;
     }
 
@@ -233,9 +198,7 @@ public class GameStateEvolveCard : GameStateUpgradeBaseState
             return "evolve.card.indeck";
         }
         evolveCards.motherCard = vo;
-        sacrificeCards.list = GetCards();
-        ApplySort();
-        UpdateEvolveCards();
+        ListCards();
         return null;
     }
 
@@ -287,16 +250,12 @@ public class GameStateEvolveCard : GameStateUpgradeBaseState
         return list;
     }
 
-    private void ApplySort()
+    /// <summary>Lists the cards that fit the panel as it is now, sorted, and publishes the panel.</summary>
+    private void ListCards()
     {
-        if (string.IsNullOrEmpty(prop))
-        {
-            SetSacrificeCards(prop_default, true);
-        }
-        else
-        {
-            SetSacrificeCards(prop, desc);
-        }
+        sacrificeCards.list = GetCards();
+        ApplySort();
+        UpdateEvolveCards();
     }
 
     /// <summary>
@@ -310,8 +269,7 @@ public class GameStateEvolveCard : GameStateUpgradeBaseState
         }
         if (PlayerInfoUtil.gold < evolveGold)
         {
-            SoundHelper.PlaySFX("UI/Error");
-            GameState.PushState("confirmDialoge", new ConfirmDialogeData(StringUtil.GetString("evolve.gold.lack"), string.Empty, ConfirmDialogeData.ButtonFlag.OK));
+            ShowError("evolve.gold.lack");
             return;
         }
         SoundHelper.PlaySFX("UI/Evolve/Button");

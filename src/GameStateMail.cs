@@ -140,28 +140,21 @@ public class GameStateMail : GameState
 /// One mail of the mailbox list: subject, sender and when it came; a tap reports the mail
 /// (Event_OnClickMail) to the list's listeners.
 /// </summary>
-public class MailItemDataLink : UIDataLink
+public class MailItemDataLink : JObjectItemDataLink
 {
     public const string Event_OnClickMail = "Event_OnClickMail";
 
-    private JObject mail;
-
-    public override void OnDataChanged(object data)
+    protected override string ClickEvent
     {
-        mail = data as JObject;
-        UINode node = GetComponent<UINode>();
-        if (node == null || mail == null)
-        {
-            return;
-        }
+        get { return Event_OnClickMail; }
+    }
+
+    /// <summary>The whole item is tapped.</summary>
+    protected override UINode ShowItem(UINode node, JObject mail)
+    {
         node.GetUINode("Subject").SetData(mail.Value<string>("subject"));
         node.GetUINode("From").SetData(mail.Value<string>("fromName"));
         node.GetUINode("Time").SetData(FC.Time.FromPosixTime(mail.Value<long>("time")).ToString("yyyy-MM-dd HH:mm"));
-        UIEventListener.Get(node.gameObject).onClick = OnClickMail;
-    }
-
-    private void OnClickMail(GameObject obj)
-    {
-        actions.Emit<JObject>(Event_OnClickMail, mail);
+        return node;
     }
 }

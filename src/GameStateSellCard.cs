@@ -45,14 +45,14 @@ public class GameStateSellCard : GameStateUpgradeBaseState
     protected override void RegisterDataStore()
     {
         base.RegisterDataStore();
-        CreateDataStoreClass<DataList<DeckItemVO>>("DataStoreSacrificeCards");
+        CreateDataStoreClass<DataList<DeckItemVO>>(DataStore_SacrificeCards);
         CreateDataStoreClass<DataList<DeckItemVO>>(DataStore_SellCards);
     }
 
     protected override void UnRegisterDataStore()
     {
         base.UnRegisterDataStore();
-        DeleteDataStore("DataStoreSacrificeCards");
+        DeleteDataStore(DataStore_SacrificeCards);
         DeleteDataStore(DataStore_SellCards);
     }
 
@@ -78,17 +78,8 @@ public class GameStateSellCard : GameStateUpgradeBaseState
         InitDataStore();
         UIScreen screen = CreateScreen(StateName);
 
-        UINode cardList = screen.GetUINode("CardList");
-        UICustomListLink listLink = UICustomListLink.Link<UIDataLinkPortrait>(cardList, "DataStoreSacrificeCards", "list");
-        listLink.actions.On<GameObject>("Event_OnClickCard", ShowCardDetail);
-        listLink.actions.On<GameObject>("Event_OnDragXStartCard", OnDragStartCard);
-        listLink.actions.On<GameObject>("Event_OnDropXCard", OnDropListCard);
-        (screen.GetUINode("uiCardListScrollBar") as UIScrollBar).SetDocumentTarget(cardList);
-
-        UICustomListLink sellLink = UICustomListLink.Link<UIDataLinkPortrait>(screen.GetUINode("SellCard_SelectedCardList"), DataStore_SellCards, "list");
-        sellLink.actions.On<GameObject>("Event_OnClickCard", ShowCardDetail);
-        sellLink.actions.On<GameObject>("Event_OnDragStartCard", OnDragStartCard);
-        sellLink.actions.On<GameObject>("Event_OnDropCard", OnDropSellCard);
+        LinkCardList(screen, OnDropListCard);
+        LinkPanelCards(UICustomListLink.Link<UIDataLinkPortrait>(screen.GetUINode("SellCard_SelectedCardList"), DataStore_SellCards, "list"), OnDropSellCard);
 
         (screen.GetUINode("SellCard_Tip") as UILabel).SetData(StringUtil.GetString("upgrade.sell.tip"));
         UIGrid slots = screen.GetUINode("cardBgGrid") as UIGrid;
@@ -106,14 +97,7 @@ public class GameStateSellCard : GameStateUpgradeBaseState
 
     protected override void OnShow()
     {
-        GameStateMenu.MenuData menuData = new GameStateMenu.MenuData();
-        menuData.AddMenuItem("sort", "sidebar.upgrade.sort", string.Empty, Sort, false, false, false);
-        menuData.AddMenuItem("enhance", "sidebar.upgrade.enhance", "GotoEnhanceCard", null, false, false, false);
-        menuData.AddMenuItem("evolve", "sidebar.upgrade.evolve", string.Empty, PushEvolve, false, false, false);
-        menuData.AddMenuItem("back", "sidebar.common.back", string.Empty, Back, false, false, false);
-        menuData.bShowBuyGems = true;
-        GameState.ActiveState("menu", menuData, true);
-        GameState.ActiveState("Background", "Art/Common/background/common_bg");
+        ShowSideMenu("evolve", "sidebar.upgrade.evolve", PushEvolve);
         base.OnShow();
     }
 
@@ -145,25 +129,17 @@ public class GameStateSellCard : GameStateUpgradeBaseState
         return true;
     }
 
-    private void OnDragStartCard(GameObject obj)
-    {
-        SoundHelper.PlaySFX("UI/Piece/PickUp");
-        SetCursor(obj);
-    }
-
     /// <summary>A card of the list dropped on the sell panel goes onto it while a slot is free.</summary>
     private void OnDropListCard(GameObject obj)
     {
-        DeckItemVO vo = UIEventListener.Get(obj).parameter as DeckItemVO;
-        ClearCursor(obj);
-        if (vo == null || !InCollision())
+        DeckItemVO vo = DroppedCard(obj, true);
+        if (vo == null)
         {
             return;
         }
         if (sellCards.list.Count >= maxCount)
         {
-            SoundHelper.PlaySFX("UI/Error");
-            GameState.PushState("confirmDialoge", new ConfirmDialogeData(StringUtil.GetString("deck.editTip.full"), string.Empty, ConfirmDialogeData.ButtonFlag.OK));
+            ShowError("deck.editTip.full");
             return;
         }
         SoundHelper.PlaySFX("UI/Piece/Place");
@@ -183,9 +159,8 @@ public class GameStateSellCard : GameStateUpgradeBaseState
     /// <summary>A card of the sell panel dragged off it goes back to the list.</summary>
     private void OnDropSellCard(GameObject obj)
     {
-        DeckItemVO vo = UIEventListener.Get(obj).parameter as DeckItemVO;
-        ClearCursor(obj);
-        if (vo == null || InCollision())
+        DeckItemVO vo = DroppedCard(obj, false);
+        if (vo == null)
         {
             return;
         }
@@ -241,18 +216,6 @@ public class GameStateSellCard : GameStateUpgradeBaseState
             }
         }
         return list;
-    }
-
-    private void ApplySort()
-    {
-        if (string.IsNullOrEmpty(prop))
-        {
-            SetSacrificeCards(prop_default, true);
-        }
-        else
-        {
-            SetSacrificeCards(prop, desc);
-        }
     }
 
     /// <summary>Asks the player first; the sale goes to the server on OK.</summary>

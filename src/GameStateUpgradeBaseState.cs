@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using FC;
 using FC.State;
 using FC.UI;
 using UnityEngine;
@@ -89,6 +90,49 @@ public abstract class GameStateUpgradeBaseState : GameState
         collisionArea = screen.GetUINode(Node_CollisionArea);
     }
 
+    /// <summary>
+    /// Links the card list ("CardList", scrolled by "uiCardListScrollBar") to the store of
+    /// sacrificeCards: a tap shows the card's profile, a drag picks the card up, and onDrop is
+    /// called when it is let go.
+    /// </summary>
+    protected void LinkCardList(UIScreen screen, Action<GameObject> onDrop)
+    {
+        UINode cardList = screen.GetUINode("CardList");
+        UICustomListLink listLink = UICustomListLink.Link<UIDataLinkPortrait>(cardList, DataStore_SacrificeCards, "list");
+        listLink.actions.On<GameObject>("Event_OnClickCard", ShowCardDetail);
+        listLink.actions.On<GameObject>("Event_OnDragXStartCard", OnDragStartCard);
+        listLink.actions.On<GameObject>("Event_OnDropXCard", onDrop);
+        (screen.GetUINode("uiCardListScrollBar") as UIScrollBar).SetDocumentTarget(cardList);
+    }
+
+    /// <summary>
+    /// Links the cards on the upgrade panel: a tap shows the card's profile, a drag picks the card
+    /// up, and onDrop is called when it is let go.
+    /// </summary>
+    protected void LinkPanelCards(UIDataLink link, Action<GameObject> onDrop)
+    {
+        link.actions.On<GameObject>("Event_OnClickCard", ShowCardDetail);
+        link.actions.On<GameObject>("Event_OnDragStartCard", OnDragStartCard);
+        link.actions.On<GameObject>("Event_OnDropCard", onDrop);
+    }
+
+    /// <summary>
+    /// The side menu of the evolve and sell screens: sort, enhance, the other of the two screens
+    /// (spriteName, text, callBack) and back; and their background. The screen's OnShow calls it
+    /// before the base's.
+    /// </summary>
+    protected void ShowSideMenu(string spriteName, string text, Action<GameStateMenu.MenuDataItem> callBack)
+    {
+        GameStateMenu.MenuData menuData = new GameStateMenu.MenuData();
+        menuData.AddMenuItem("sort", "sidebar.upgrade.sort", string.Empty, Sort, false, false, false);
+        menuData.AddMenuItem("enhance", "sidebar.upgrade.enhance", "GotoEnhanceCard", null, false, false, false);
+        menuData.AddMenuItem(spriteName, text, string.Empty, callBack, false, false, false);
+        menuData.AddMenuItem("back", "sidebar.common.back", string.Empty, Back, false, false, false);
+        menuData.bShowBuyGems = true;
+        GameState.ActiveState("menu", menuData, true);
+        GameState.ActiveState("Background", "Art/Common/background/common_bg");
+    }
+
     #endregion
 
     #region State
@@ -172,6 +216,13 @@ public abstract class GameStateUpgradeBaseState : GameState
         prop = item.data.prop;
         desc = item.data.isDesc;
         item.ReSort(sacrificeCards.list);
+        ApplySort();
+        Sort(null);
+    }
+
+    /// <summary>Sorts and publishes the card list by the chosen sort, or the default one while none is chosen.</summary>
+    protected void ApplySort()
+    {
         if (string.IsNullOrEmpty(prop))
         {
             SetSacrificeCards(prop_default, true);
@@ -180,7 +231,6 @@ public abstract class GameStateUpgradeBaseState : GameState
         {
             SetSacrificeCards(prop, desc);
         }
-        Sort(null);
     }
 
     /// <summary>Shows the card's profile (the card is the parameter of its node's listener).</summary>
@@ -215,9 +265,38 @@ public abstract class GameStateUpgradeBaseState : GameState
         }
     }
 
+    /// <summary>Says what is wrong (the string of textKey) with the error sound, in a dialog with OK.</summary>
+    protected void ShowError(string textKey)
+    {
+        SoundHelper.PlaySFX("UI/Error");
+        GameState.PushState("confirmDialoge", new ConfirmDialogeData(StringUtil.GetString(textKey), string.Empty, ConfirmDialogeData.ButtonFlag.OK));
+    }
+
     #endregion
 
     #region Drag cursor
+
+    /// <summary>A card is picked up with its sound, and the cursor carries it.</summary>
+    protected void OnDragStartCard(GameObject obj)
+    {
+        SoundHelper.PlaySFX("UI/Piece/PickUp");
+        SetCursor(obj);
+    }
+
+    /// <summary>
+    /// A dragged card is let go (ClearCursor): the card when it was dropped on the upgrade panel
+    /// (onPanel) or off it (not onPanel), else null.
+    /// </summary>
+    protected DeckItemVO DroppedCard(GameObject obj, bool onPanel)
+    {
+        DeckItemVO vo = UIEventListener.Get(obj).parameter as DeckItemVO;
+        ClearCursor(obj);
+        if (vo == null || InCollision() != onPanel)
+        {
+            return null;
+        }
+        return vo;
+    }
 
     /// <summary>
     /// A card is picked up: it dims, its list stops scrolling with the finger, and the cursor

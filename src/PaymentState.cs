@@ -128,28 +128,21 @@ public class PaymentState : GameState
 /// One package of the payment list: its gems and price, a mark on the package a link chose, and
 /// a buy button that reports the package (Event_Buy) to the list's listeners.
 /// </summary>
-public class PaymentItemDataLink : UIDataLink
+public class PaymentItemDataLink : JObjectItemDataLink
 {
     public const string Event_Buy = "Event_Buy";
 
-    private JObject package;
-
-    public override void OnDataChanged(object data)
+    protected override string ClickEvent
     {
-        package = data as JObject;
-        UINode node = GetComponent<UINode>();
-        if (node == null || package == null)
-        {
-            return;
-        }
+        get { return Event_Buy; }
+    }
+
+    /// <summary>The buy button is tapped.</summary>
+    protected override UINode ShowItem(UINode node, JObject package)
+    {
         node.GetUINode("ItemName").SetData(StringUtil.GetString("payment.gems", package.Value<int>("gems")));
         node.GetUINode("ItemPrice").SetData(package.Value<string>("price"));
         node.GetUINode("Selected").gameObject.SetActive(Util.ParseInt(package["id"], 0) == PaymentState.Select);
-        UIEventListener.Get(node.GetUINode("BuyBtn").gameObject).onClick = OnClickBuy;
-    }
-
-    private void OnClickBuy(GameObject obj)
-    {
-        actions.Emit<JObject>(Event_Buy, package);
+        return node.GetUINode("BuyBtn");
     }
 }

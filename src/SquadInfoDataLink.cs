@@ -41,15 +41,15 @@ public class SquadInfoDataLink : UIDataLink
         {
             return;
         }
-        Show("squadHp", true, info.Hp);
-        Show("squadAtk", true, info.Atk);
-        Show("squadIndex", true, info.index);
+        ShowNode("squadHp", true, info.Hp);
+        ShowNode("squadAtk", true, info.Atk);
+        ShowNode("squadIndex", true, info.index);
         bool ranked = info.squadRank >= 0 && info.squadRank < RankNames.Length;
-        Show("squadRank", ranked, ranked ? RankNames[info.squadRank] : null);
-        Show("squadLock", info.locked, null);
-        Show("squadLeader", info.isLeader, null);
-        Show("squadClan", info.squadClan > 0, info.squadClan);
-        Show("squadFlag", info.squadFlag > 0, info.squadFlag);
+        ShowNode("squadRank", ranked, ranked ? RankNames[info.squadRank] : null);
+        ShowNode("squadLock", info.locked, null);
+        ShowNode("squadLeader", info.isLeader, null);
+        ShowNode("squadClan", info.squadClan > 0, info.squadClan);
+        ShowNode("squadFlag", info.squadFlag > 0, info.squadFlag);
 
         UINode comboNode = node_.GetUINode("squadCombo");
         UIListBase combos = comboNode as UIListBase;
@@ -69,21 +69,6 @@ public class SquadInfoDataLink : UIDataLink
                     ComboItemDatalink.Link(item, dataStoreID_, ValuePath("teamCombo[" + i + "]"), canClick_);
                 }
             }
-        }
-    }
-
-    /// <summary>Shows or hides the node of that id, giving it the value when there is one.</summary>
-    private void Show(string id, bool shown, object value)
-    {
-        UINode node = node_.GetUINode(id);
-        if (node == null)
-        {
-            return;
-        }
-        node.gameObject.SetActive(shown);
-        if (shown && value != null)
-        {
-            node.SetData(value);
         }
     }
 

@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
@@ -23,7 +22,7 @@ namespace GameServer
     /// <summary>
     /// The chat relay, usable in-process by tests: <c>var r = new ChatRelay(); r.Start(0); ... r.Received ...; r.Stop();</c>
     /// </summary>
-    public sealed class ChatRelay : IDisposable
+    public sealed class ChatRelay : TcpStandIn
     {
         public const int Login = 10;
         public const int UpdateInfo = 15;
@@ -47,16 +46,12 @@ namespace GameServer
 
         readonly List<Member> members = new();
         readonly List<ChatFrame> received = new();
-        readonly List<TcpClient> clients = new();
-        TcpListener? listener;
-        CancellationTokenSource? stopping;
         long lastTs;
 
-        /// <summary>Where the frame lines go (stdout unless set).</summary>
-        public TextWriter Log { get; set; } = Console.Out;
-
-        /// <summary>The port it listens on (the one picked when Start was given 0).</summary>
-        public int Port { get; private set; }
+        /// <summary>Its log lines (Log) are the frames it gets; its connections send at once.</summary>
+        public ChatRelay() : base("[chat]", true)
+        {
+        }
 
         /// <summary>The frames received so far, oldest first.</summary>
         public IReadOnlyList<ChatFrame> Received
@@ -65,37 +60,10 @@ namespace GameServer
         }
 
         /// <summary>Starts listening on 127.0.0.1:port (0: a free port, see Port); returns the port.</summary>
-        public int Start(int port)
-        {
-            if (listener != null) throw new InvalidOperationException("already started");
-            listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            stopping = new CancellationTokenSource();
-            _ = AcceptLoop(listener, stopping.Token);
-            return Port;
-        }
-
-        public void Stop()
-        {
-            if (listener == null) return;
-            stopping!.Cancel();
-            listener.Stop();
-            listener = null;
-            DropAll();
-        }
+        public int Start(int port) => Listen(port);
 
         /// <summary>Closes every client connection (the listener stays), as a chat server that lost them would.</summary>
-        public void DropAll()
-        {
-            lock (clients)
-            {
-                foreach (TcpClient c in clients) c.Dispose();
-                clients.Clear();
-            }
-        }
-
-        public void Dispose() => Stop();
+        public void DropAll() => CloseClients();
 
         /// <summary>The bytes of one frame: type, body length, body.</summary>
         public static byte[] EncodeFrame(int type, string body)
@@ -130,60 +98,24 @@ namespace GameServer
             return (ReadInt(head, 0), Encoding.UTF8.GetString(body));
         }
 
-        async Task AcceptLoop(TcpListener l, CancellationToken token)
-        {
-            while (!token.IsCancellationRequested)
-            {
-                TcpClient client;
-                try
-                {
-                    client = await l.AcceptTcpClientAsync(token);
-                }
-                catch (Exception) when (token.IsCancellationRequested)
-                {
-                    return;
-                }
-                catch (SocketException)
-                {
-                    continue;
-                }
-                client.NoDelay = true;
-                lock (clients) clients.Add(client);
-                _ = Task.Run(() => Serve(client, token));
-            }
-        }
-
         /// <summary>Takes the frames of one client until it closes.</summary>
-        async Task Serve(TcpClient client, CancellationToken token)
+        protected override Task Serve(TcpClient client, CancellationToken token)
         {
             var member = new Member(client.GetStream());
             lock (members) members.Add(member);
-            try
+            return ServeUntilClosed(client, async () =>
             {
-                using (client)
+                while (!token.IsCancellationRequested)
                 {
-                    while (!token.IsCancellationRequested)
-                    {
-                        var frame = await ReadFrame(member.Stream, token);
-                        if (frame == null) break;
-                        Take(member, frame.Value.Type, frame.Value.Body);
-                    }
+                    var frame = await ReadFrame(member.Stream, token);
+                    if (frame == null) break;
+                    Take(member, frame.Value.Type, frame.Value.Body);
                 }
-            }
-            catch (Exception e) when (e is IOException || e is SocketException || e is OperationCanceledException || e is ObjectDisposedException)
-            {
-                // The client went away or the relay is stopping.
-            }
-            catch (Exception e)
-            {
-                Write("[chat] error: " + e.Message);
-            }
-            finally
+            }, () =>
             {
                 lock (members) members.Remove(member);
-                lock (clients) clients.Remove(client);
                 if (member.UserId.Length > 0) Write($"[chat] closed {member.UserId}");
-            }
+            });
         }
 
         void Take(Member from, int type, string body)
@@ -289,10 +221,5 @@ namespace GameServer
 
         static int ReadInt(byte[] buffer, int offset) =>
             (buffer[offset] << 24) | (buffer[offset + 1] << 16) | (buffer[offset + 2] << 8) | buffer[offset + 3];
-
-        void Write(string line)
-        {
-            lock (Log) Log.WriteLine(line);
-        }
     }
 }

@@ -24,7 +24,7 @@ namespace GameServer
     /// Replies are looked up as &lt;id&gt;.json in the folders given to Start, then in the default
     /// folder "replies" next to the program; with none, the answer is {"msgs":[]} and a warning.
     /// </summary>
-    public sealed class HttpStandIn : IDisposable
+    public sealed class HttpStandIn : TcpStandIn
     {
         public const string EmptyReply = "{\"msgs\":[]}";
 
@@ -32,16 +32,12 @@ namespace GameServer
         public static string DefaultRepliesDir => Path.Combine(AppContext.BaseDirectory, "replies");
 
         readonly List<ReceivedRequest> requests = new();
-        readonly List<TcpClient> clients = new();
-        TcpListener? listener;
-        CancellationTokenSource? stopping;
         string[] replyDirs = Array.Empty<string>();
 
-        /// <summary>Where the request lines and warnings go (stdout unless set).</summary>
-        public TextWriter Log { get; set; } = Console.Out;
-
-        /// <summary>The port it listens on (the one picked when Start was given 0).</summary>
-        public int Port { get; private set; }
+        /// <summary>Its log lines (Log) are the request lines and warnings.</summary>
+        public HttpStandIn() : base("[server]", false)
+        {
+        }
 
         /// <summary>The folders searched for replies, in order (the default folder last).</summary>
         public IReadOnlyList<string> ReplyDirs => replyDirs;
@@ -55,82 +51,25 @@ namespace GameServer
         /// <summary>Starts listening on 127.0.0.1:port (0: a free port, see Port); returns the port.</summary>
         public int Start(int port, params string[] replyDirs)
         {
-            if (listener != null) throw new InvalidOperationException("already started");
+            ThrowIfStarted();
             this.replyDirs = replyDirs.Where(d => !string.IsNullOrEmpty(d)).Append(DefaultRepliesDir).ToArray();
-            listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            stopping = new CancellationTokenSource();
-            _ = AcceptLoop(listener, stopping.Token);
-            return Port;
-        }
-
-        public void Stop()
-        {
-            if (listener == null) return;
-            stopping!.Cancel();
-            listener.Stop();
-            listener = null;
-            lock (clients)
-            {
-                foreach (TcpClient c in clients) c.Dispose();
-                clients.Clear();
-            }
-        }
-
-        public void Dispose() => Stop();
-
-        async Task AcceptLoop(TcpListener l, CancellationToken token)
-        {
-            while (!token.IsCancellationRequested)
-            {
-                TcpClient client;
-                try
-                {
-                    client = await l.AcceptTcpClientAsync(token);
-                }
-                catch (Exception) when (token.IsCancellationRequested)
-                {
-                    return;
-                }
-                catch (SocketException)
-                {
-                    continue;
-                }
-                lock (clients) clients.Add(client);
-                _ = Task.Run(() => Serve(client, token));
-            }
+            return Listen(port);
         }
 
         /// <summary>Answers the requests of one connection (keep-alive) until it closes.</summary>
-        async Task Serve(TcpClient client, CancellationToken token)
+        protected override Task Serve(TcpClient client, CancellationToken token)
         {
-            try
+            return ServeUntilClosed(client, async () =>
             {
-                using (client)
+                Stream stream = new BufferedStream(client.GetStream());
+                while (!token.IsCancellationRequested)
                 {
-                    Stream stream = new BufferedStream(client.GetStream());
-                    while (!token.IsCancellationRequested)
-                    {
-                        HttpMessage? message = await HttpMessage.Read(stream, token);
-                        if (message == null) return;
-                        bool keepAlive = await Answer(message, stream, token);
-                        if (!keepAlive) return;
-                    }
+                    HttpMessage? message = await HttpMessage.Read(stream, token);
+                    if (message == null) return;
+                    bool keepAlive = await Answer(message, stream, token);
+                    if (!keepAlive) return;
                 }
-            }
-            catch (Exception e) when (e is IOException || e is SocketException || e is OperationCanceledException || e is ObjectDisposedException)
-            {
-                // The client went away or the server is stopping.
-            }
-            catch (Exception e)
-            {
-                Write("[server] error: " + e.Message);
-            }
-            finally
-            {
-                lock (clients) clients.Remove(client);
-            }
+            });
         }
 
         async Task<bool> Answer(HttpMessage message, Stream stream, CancellationToken token)
@@ -232,11 +171,6 @@ namespace GameServer
             await stream.WriteAsync(Encoding.ASCII.GetBytes(head), token);
             await stream.WriteAsync(content, token);
             await stream.FlushAsync(token);
-        }
-
-        void Write(string line)
-        {
-            lock (Log) Log.WriteLine(line);
         }
     }
 

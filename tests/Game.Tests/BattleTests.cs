@@ -51,8 +51,7 @@ public class BattleTests
             Assert.Equal(0, Facade.Instance.dataStoreManager.GetDataStore(GameStateBattle.DataStore_Battle).GetValue<int>("battle.rivalSquads.squad_1.HP"));
             Assert.Single(game.server.Requests, r => r.Id == "bossBattle" && r.Fields["battleId"] == "201");
 
-            game.Click("Menu_List[1]");
-            game.RunUntil(() => game.Top == "questmain");
+            game.Click("Menu_List[1]", "questmain");
         }
     }
 
@@ -77,8 +76,7 @@ public class BattleTests
             Assert.Contains("TotalPointsValue: \"17\"", shown);
             Assert.Equal("arena", game.server.Requests.Single(r => r.Id == "arenaBattle").Fields["bigArena"]);
 
-            game.Click("Menu_List[1]");
-            game.RunUntil(() => game.Top == "arenaLobby");
+            game.Click("Menu_List[1]", "arenaLobby");
         }
     }
 

@@ -56,13 +56,25 @@ public class ChatTests
         }
     }
 
-    /// <summary>The default player with the login reply's chat port set to the relay's.</summary>
+    /// <summary>A relay on a free port that writes no log.</summary>
+    private static ChatRelay QuietRelay()
+    {
+        ChatRelay relay = new ChatRelay();
+        relay.Log = TextWriter.Null;
+        relay.Start(0);
+        return relay;
+    }
+
+    /// <summary>The default player with the login reply's chat port set to the relay's, logged in at the game and the relay.</summary>
     private static GameRun ChatGame(ChatRelay relay)
     {
         string dir = Directory.CreateTempSubdirectory("chat").FullName;
         string login = File.ReadAllText(Path.Combine(HttpStandIn.DefaultRepliesDir, "login.json"));
         File.WriteAllText(Path.Combine(dir, "login.json"), login.Replace("\"port\": 8081", "\"port\": " + relay.Port));
-        return new GameRun(dir);
+        GameRun game = new GameRun(dir);
+        game.LogIn();
+        game.RunUntil(() => Logins(relay) == 1);
+        return game;
     }
 
     private static string Screen()
@@ -96,14 +108,10 @@ public class ChatTests
     [Fact]
     public void TheChatBarOpensAChatThatSendsToWorldAndGuildShowsOthersAndHidesABlockedPlayer()
     {
-        using (ChatRelay relay = new ChatRelay())
+        using (ChatRelay relay = QuietRelay())
         {
-            relay.Log = TextWriter.Null;
-            relay.Start(0);
             using (GameRun game = ChatGame(relay))
             {
-                game.LogIn();
-                game.RunUntil(() => Logins(relay) == 1);
                 using (Peer bran = new Peer(relay, "10002", "Bran", "W_1,G_501"))
                 using (Peer cid = new Peer(relay, "10003", "Cid", "W_1"))
                 {
@@ -127,13 +135,11 @@ public class ChatTests
 
                     // Bran's line in the world channel opens his profile, which blocks him.
                     game.Click("GlobalBtn");
-                    game.Click("ChatMessageList[1]/PlayerIconClick");
-                    game.RunUntil(() => game.Top == "playerInfo");
+                    game.Click("ChatMessageList[1]/PlayerIconClick", "playerInfo");
                     game.Wait(0.5f);
                     game.Click("BLOCK");
                     game.Click("ButtonOK");
-                    game.Click("Menu_List[0]");
-                    game.RunUntil(() => game.Top == "chrome");
+                    game.Click("Menu_List[0]", "chrome");
                     bran.Send(ChatRelay.MsgGlobal, "{\"msg\":\"still there?\",\"group\":\"W_1\"}");
                     cid.Send(ChatRelay.MsgGlobal, "{\"msg\":\"from Cid\",\"group\":\"W_1\"}");
                     game.RunUntil(() => Screen().Contains("ChatContent: \"from Cid\""));
@@ -146,14 +152,10 @@ public class ChatTests
     [Fact]
     public void ADroppedChatShowsTheConnectTipAndReconnectsThirtySecondsLaterAfterAShortConnection()
     {
-        using (ChatRelay relay = new ChatRelay())
+        using (ChatRelay relay = QuietRelay())
         {
-            relay.Log = TextWriter.Null;
-            relay.Start(0);
             using (GameRun game = ChatGame(relay))
             {
-                game.LogIn();
-                game.RunUntil(() => Logins(relay) == 1);
                 relay.DropAll();
                 game.RunUntil(() => Screen().Contains("ChatValueLabel: \"chat.input.connect_tip\""));
 
@@ -222,10 +224,8 @@ public class ChatTests
     [Fact]
     public void TheRelayTakesAFrameSplitOverTwoReadsAndSeveralFramesInOneRead()
     {
-        using (ChatRelay relay = new ChatRelay())
+        using (ChatRelay relay = QuietRelay())
         {
-            relay.Log = TextWriter.Null;
-            relay.Start(0);
             using (Peer aria = new Peer(relay, "10001", "Aria", "W_1"))
             using (Peer bran = new Peer(relay, "10002", "Bran", "W_1", 13))
             {
@@ -246,10 +246,8 @@ public class ChatTests
     [Fact]
     public void TheChatSocketTicksEveryTickTimeAndStaysLoggedInAtTheRelay()
     {
-        using (ChatRelay relay = new ChatRelay())
+        using (ChatRelay relay = QuietRelay())
         {
-            relay.Log = TextWriter.Null;
-            relay.Start(0);
             ChatSocket socket = new ChatSocket();
             using (GameRun game = new GameRun(() => { }))
             using (Peer bran = new Peer(relay, "10002", "Bran", "W_1"))

@@ -113,6 +113,43 @@ namespace FC.UI
         {
         }
 
+        /// <summary>
+        /// Shows or hides the child of node_ of that id, giving it the value when there is one;
+        /// node_ is set, a missing child is passed over.
+        /// </summary>
+        protected void ShowNode(string id, bool shown, object value)
+        {
+            UINode node = node_.GetUINode(id);
+            if (node == null)
+            {
+                return;
+            }
+            node.gameObject.SetActive(shown);
+            if (shown && value != null)
+            {
+                node.SetData(value);
+            }
+        }
+
+        /// <summary>
+        /// Marks the link's node (node_, else the UINode on the object) as highlighted or not: it
+        /// shines, and its child markID is shown, or neither.
+        /// </summary>
+        protected void ShowNodeHighLight(bool show, string markID)
+        {
+            UINode node = node_ != null ? node_ : GetComponent<UINode>();
+            if (node == null)
+            {
+                return;
+            }
+            node.effect = show ? UINode.Effect.Shining : UINode.Effect.None;
+            UINode mark = node.GetUINode(markID);
+            if (mark != null)
+            {
+                mark.gameObject.SetActive(show);
+            }
+        }
+
         public virtual void OnEnable()
         {
         }

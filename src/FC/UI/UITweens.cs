@@ -75,17 +75,8 @@ namespace FC.UI
             return GetComponent<UINode>();
         }
 
-        private void Prepare()
-        {
-            if (!prepared_)
-            {
-                prepared_ = true;
-                Capture();
-            }
-        }
-
-        /// <summary>Called by subclasses when from or to are set.</summary>
-        protected void Given()
+        /// <summary>Takes the node's current value as from and to where they are not given yet, once.</summary>
+        protected void Prepare()
         {
             if (!prepared_)
             {
@@ -118,40 +109,49 @@ namespace FC.UI
     }
 
     /// <summary>
-    /// Tweens the node's scaleSize.
+    /// A tween of one value of its node, of type T: from and to are the node's value when the
+    /// tween is first played or sampled, each until it is given.
     /// </summary>
-    public class UITweenScale : UITweener
+    public abstract class UITweener<T> : UITweener
     {
-        private Vector2 from_;
-        private Vector2 to_;
+        private T from_;
+        private T to_;
         private bool fromGiven_;
         private bool toGiven_;
 
-        public Vector2 from
+        public T from
         {
             get { return from_; }
-            set { Given(); from_ = value; fromGiven_ = true; }
+            set { Prepare(); from_ = value; fromGiven_ = true; }
         }
 
-        public Vector2 to
+        public T to
         {
             get { return to_; }
-            set { Given(); to_ = value; toGiven_ = true; }
+            set { Prepare(); to_ = value; toGiven_ = true; }
         }
 
-        public static UITweenScale Begin(GameObject go, float duration, Vector2 scale)
+        /// <summary>
+        /// Adds (or takes) the tween of type TTween on go, to run duration seconds from now, from
+        /// the node's value now to target.
+        /// </summary>
+        protected static TTween Begin<TTween>(GameObject go, float duration, T target) where TTween : UITweener<T>
         {
-            UITweenScale tween = Begin<UITweenScale>(go, duration);
-            UINode node = tween.Node();
-            tween.from = node != null ? node.scaleSize : Vector2.one;
-            tween.to = scale;
+            TTween tween = Begin<TTween>(go, duration);
+            tween.from = tween.Current(tween.Node());
+            tween.to = target;
             return tween;
         }
 
+        /// <summary>The node's value now; the value of no node when node is null.</summary>
+        protected abstract T Current(UINode node);
+
+        /// <summary>Gives the node the value at factor f from from to to.</summary>
+        protected abstract void Apply(UINode node, float f);
+
         protected override void Capture()
         {
-            UINode node = Node();
-            Vector2 now = node != null ? node.scaleSize : Vector2.one;
+            T now = Current(Node());
             if (!fromGiven_)
             {
                 from_ = now;
@@ -167,42 +167,43 @@ namespace FC.UI
             UINode node = Node();
             if (node != null)
             {
-                node.scaleSize = Vector2.Lerp(from_, to_, f);
+                Apply(node, f);
             }
+        }
+    }
+
+    /// <summary>
+    /// Tweens the node's scaleSize.
+    /// </summary>
+    public class UITweenScale : UITweener<Vector2>
+    {
+        public static UITweenScale Begin(GameObject go, float duration, Vector2 scale)
+        {
+            return Begin<UITweenScale>(go, duration, scale);
+        }
+
+        protected override Vector2 Current(UINode node)
+        {
+            return node != null ? node.scaleSize : Vector2.one;
+        }
+
+        protected override void Apply(UINode node, float f)
+        {
+            node.scaleSize = Vector2.Lerp(from, to, f);
         }
     }
 
     /// <summary>
     /// Tweens the node's place: x, y are position and z, w unifiedPosition.
     /// </summary>
-    public class UITweenPosition : UITweener
+    public class UITweenPosition : UITweener<Vector4>
     {
-        private Vector4 from_;
-        private Vector4 to_;
-        private bool fromGiven_;
-        private bool toGiven_;
-
-        public Vector4 from
-        {
-            get { return from_; }
-            set { Given(); from_ = value; fromGiven_ = true; }
-        }
-
-        public Vector4 to
-        {
-            get { return to_; }
-            set { Given(); to_ = value; toGiven_ = true; }
-        }
-
         public static UITweenPosition Begin(GameObject go, float duration, Vector4 place)
         {
-            UITweenPosition tween = Begin<UITweenPosition>(go, duration);
-            tween.from = Current(tween.Node());
-            tween.to = place;
-            return tween;
+            return Begin<UITweenPosition>(go, duration, place);
         }
 
-        private static Vector4 Current(UINode node)
+        protected override Vector4 Current(UINode node)
         {
             if (node == null)
             {
@@ -211,74 +212,26 @@ namespace FC.UI
             return new Vector4(node.position.x, node.position.y, node.unifiedPosition.x, node.unifiedPosition.y);
         }
 
-        protected override void Capture()
+        protected override void Apply(UINode node, float f)
         {
-            Vector4 now = Current(Node());
-            if (!fromGiven_)
-            {
-                from_ = now;
-            }
-            if (!toGiven_)
-            {
-                to_ = now;
-            }
-        }
-
-        protected override void Sample(float f)
-        {
-            UINode node = Node();
-            if (node == null)
-            {
-                return;
-            }
-            node.position = new Vector2(Mathf.Lerp(from_.x, to_.x, f), Mathf.Lerp(from_.y, to_.y, f));
-            node.unifiedPosition = new Vector2(Mathf.Lerp(from_.z, to_.z, f), Mathf.Lerp(from_.w, to_.w, f));
+            node.position = new Vector2(Mathf.Lerp(from.x, to.x, f), Mathf.Lerp(from.y, to.y, f));
+            node.unifiedPosition = new Vector2(Mathf.Lerp(from.z, to.z, f), Mathf.Lerp(from.w, to.w, f));
         }
     }
 
     /// <summary>
     /// Tweens the node's rotation (degrees).
     /// </summary>
-    public class UITweenRotation : UITweener
+    public class UITweenRotation : UITweener<float>
     {
-        private float from_;
-        private float to_;
-        private bool fromGiven_;
-        private bool toGiven_;
-
-        public float from
+        protected override float Current(UINode node)
         {
-            get { return from_; }
-            set { Given(); from_ = value; fromGiven_ = true; }
+            return node != null ? node.rotation : 0f;
         }
 
-        public float to
+        protected override void Apply(UINode node, float f)
         {
-            get { return to_; }
-            set { Given(); to_ = value; toGiven_ = true; }
-        }
-
-        protected override void Capture()
-        {
-            UINode node = Node();
-            float now = node != null ? node.rotation : 0f;
-            if (!fromGiven_)
-            {
-                from_ = now;
-            }
-            if (!toGiven_)
-            {
-                to_ = now;
-            }
-        }
-
-        protected override void Sample(float f)
-        {
-            UINode node = Node();
-            if (node != null)
-            {
-                node.rotation = Mathf.Lerp(from_, to_, f);
-            }
+            node.rotation = Mathf.Lerp(from, to, f);
         }
     }
 
