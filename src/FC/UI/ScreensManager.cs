@@ -28,7 +28,6 @@ namespace FC.UI
             config_ = config ?? new UIConfig();
             builder_ = new UILayoutBuilder(config_);
             root_ = new GameObject("UI Root");
-            Object.DontDestroyOnLoad(root_);
 
             UISetting setting = new UISetting();
             if (config_.colors != null)
