@@ -51,7 +51,6 @@ public class GameStateArenaLobby : GameState
     protected override void OnContinued(string prevID)
     {
         UpdateTickets();
-        SetMenuAndBackground();
     }
 
     protected override void OnLeave()

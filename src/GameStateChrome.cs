@@ -63,11 +63,6 @@ public class GameStateChrome : GameState
         DisableState(GameStateChatDialoge.StateName);
     }
 
-    protected override void OnContinued(string prevID)
-    {
-        SetMenuAndBackground();
-    }
-
     protected override void OnLeave()
     {
         UnloadScene(SceneName);

@@ -162,12 +162,6 @@ public abstract class GameStateUpgradeBaseState : GameState
         GameState.DisableState("menu");
     }
 
-    /// <summary>The menu was taken away while covered (card profile, dialogs): shown again.</summary>
-    protected override void OnContinued(string prevID)
-    {
-        OnShow();
-    }
-
     protected override void OnLeave()
     {
         GameState.DisableState("UICursor");

@@ -252,7 +252,9 @@ public class GuildTests
             Touch(game, "DetailButton", "[GuildSummonBattleDetail]");
             Assert.Contains("Myself", Shown);
             Assert.Contains("Damage: \"840\"", Shown);
-            game.Click("CloseButton");
+            // Closing the ranks refreshes the bosses; the stand-in's canned list has this one asleep again.
+            Touch(game, "CloseButton", "BattleTip: \"sidebar.chrome.summon\"");
+            Touch(game, "BattleButton", "DetailButton");
             game.Click("BattleButton");
             game.RunUntil(() => game.server.Requests.Any(r => r.Id == "getVSInfo"));
 

@@ -60,6 +60,17 @@ public class PartyTests
     }
 
     [Fact]
+    public void TheSidebarComesBackWhenACardsProfileCloses()
+    {
+        using (GameRun game = OpenParty())
+        {
+            game.Click("DeckColumn[0]", "CardProfile");
+            game.Click("ID_Close", "MainParty");
+            game.Click("Menu_List[0]", "EditParty");
+        }
+    }
+
+    [Fact]
     public void ACardOpensItsProfileItsComboTheComboInfoAndATeamBuffItsBonus()
     {
         using (GameRun game = OpenParty())

@@ -65,7 +65,7 @@ namespace FC.State
         {
         }
 
-        /// <summary>Follows OnEnter once the state is entered.</summary>
+        /// <summary>Follows OnEnter once the state is entered, and comes before OnContinued when it is on top again.</summary>
         protected virtual void OnShow()
         {
         }

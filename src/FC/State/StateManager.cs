@@ -8,10 +8,10 @@ namespace FC.State
     /// <summary>
     /// Holds the registered states, the stack of entered states and the active static states.
     /// Push pauses the top state (hiding its screens unless the new state keeps them visible) and
-    /// pop continues it with the id of the state that left; goto replaces the top state, or with
-    /// clear empties the stack first. Server messages are offered to every registered state until
-    /// one takes them. "EventStateActive" is emitted with the id of each stack state that becomes
-    /// the top one.
+    /// pop shows it again and continues it with the id of the state that left; goto replaces the
+    /// top state, or with clear empties the stack first. Server messages are offered to every
+    /// registered state until one takes them. "EventStateActive" is emitted with the id of each
+    /// stack state that becomes the top one.
     /// </summary>
     public class StateManager
     {
@@ -99,6 +99,7 @@ namespace FC.State
             {
                 below.isShow = true;
                 below.SetScreensVisible(true);
+                below.Show();
                 below.Continue(top.id);
                 emitter.Emit<string>("EventStateActive", below.id);
             }
