@@ -6,6 +6,7 @@
 //   type <name> <text>   types the text into the input on that node
 //   drag <name> <name>   drags the first node onto the second
 //   key <KeyCode>        presses and releases a key (e.g. "key Escape", the back key)
+//   pause / resume       sends the app to the background and back
 //   wait <seconds>       runs frames for that long
 //   quit                 ends
 // Switches: --scene <Component> loads a game object with that component of the game (e.g. the
@@ -150,6 +151,10 @@ public static class Program
                 return;
             case "key" when words.Length > 1 && Enum.TryParse(words[1], out KeyCode key):
                 Input.QueueKeyUp(key);
+                return;
+            case "pause":
+            case "resume":
+                Engine.Pause(words[0] == "pause");
                 return;
             default:
                 Console.WriteLine("  unknown command: " + line);

@@ -46,7 +46,8 @@ public class DataLinkMenuItem : UIDataLink
         if (null != menu)
         {
             // escapeResponse keeps a repeat data change from registering twice, and tells
-            // OnDisable whether to unregister.
+            // OnDisable whether to unregister; OnDisable clears it, so the entry registers again
+            // when the reused menu gives it data next time.
             if (menu.spriteName.Equals("back") || menu.spriteName.Equals("retreat") || menu.spriteName.Equals("ok"))
             {
                 if (!escapeResponse)
@@ -100,6 +101,7 @@ public class DataLinkMenuItem : UIDataLink
         if (escapeResponse)
         {
             EscapeResponseManager.UnRegisterResponse(this.gameObject);
+            escapeResponse = false;
         }
     }
 }

@@ -143,7 +143,7 @@ public class GameStateChrome : GameState
         menuData.AddMenuItem("party", "sidebar.chrome.party", "GotoParty");
         menuData.AddMenuItem("upgrade", "sidebar.chrome.upgrade", "GotoUpgrade");
         menuData.AddMenuItem("arena", "sidebar.chrome.arena", null, OnModule);
-        menuData.AddMenuItem("inventory", "sidebar.chrome.inventory", "GotoInventory");
+        menuData.AddMenuItem("inventory", "sidebar.chrome.inventory", null, OnModule);
         menuData.AddMenuItem("shop", "sidebar.chrome.shop", "GotoShop");
         menuData.AddMenuItem("guild", "sidebar.chrome.guild", null, OnModule);
         menuData.AddMenuItem("mail", "sidebar.chrome.mail", null, OnModule);
@@ -165,6 +165,10 @@ public class GameStateChrome : GameState
                 break;
             case "arena":
                 Module.Goto(Module.arena);
+                break;
+            // The menu's "GotoInventory" is the shop's way in: its back returns to the shop.
+            case "inventory":
+                GotoState("inventory", null, false);
                 break;
             case "mail":
                 Module.Goto(Module.mailbox);

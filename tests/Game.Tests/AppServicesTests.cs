@@ -9,8 +9,8 @@ using Xunit;
 
 /// <summary>
 /// Job 24: what the app does when the server demands it (logic error, restart, maintenance, forced
-/// upgrade: variant players whose event center reply at home carries the demand), on a transport
-/// failure, on the back key at home and on a resume a day after login.
+/// upgrade: variant players whose event center reply at home carries the demand), on a refused
+/// login, on a transport failure, on the back key and on a resume a day after login.
 /// </summary>
 [Collection("Engine")]
 public class AppServicesTests
@@ -64,8 +64,34 @@ public class AppServicesTests
             game.RunUntil(() => game.Top == "confirmDialoge");
             Assert.Contains("game.restart.forceupgrade", ScreensManager.Instance.Describe());
 
-            game.Click("ButtonOK");
+            StringWriter output = new StringWriter();
+            TextWriter stdout = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                game.Click("ButtonOK");
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+            }
             Assert.Equal("confirmDialoge", game.Top);
+            // The address the login reply gave.
+            Assert.Contains("[OpenURL] https://apps.example/cardgame/download", output.ToString());
+        }
+    }
+
+    [Fact]
+    public void ARefusedLoginGoesBackToServerSelectToTryAgain()
+    {
+        using (GameRun game = Player("refused"))
+        {
+            game.RunUntil(() => game.Top == "selectserver");
+            game.Click("StartBtn");
+            game.RunUntil(() => game.Top == "confirmDialoge");
+            game.Click("ButtonOK", "selectserver");
+            game.Click("StartBtn");
+            game.RunUntil(() => game.server.Requests.Count(r => r.Id == "login") == 2);
         }
     }
 
@@ -104,11 +130,17 @@ public class AppServicesTests
     }
 
     [Fact]
-    public void TheBackKeyAtHomeAsksToQuit()
+    public void TheBackKeyLeavesAModuleOnEveryVisitAndAtHomeAsksToQuit()
     {
         using (GameRun game = new GameRun())
         {
             game.LogIn();
+            for (int visit = 0; visit < 2; visit++)
+            {
+                game.Click("Menu_List[0]", "summon");
+                Input.QueueKeyUp(KeyCode.Escape);
+                game.RunUntil(() => game.Top == "chrome");
+            }
             Input.QueueKeyUp(KeyCode.Escape);
             game.Wait(0.1f);
             Assert.Contains("common.restartgame", ScreensManager.Instance.Describe());
