@@ -224,9 +224,8 @@ public class EventItemDataLink : UIDataLink
 			string text = downCount / 86400 + StringUtil.GetString("arena.listitem.downcount.day", new object[0]);
 			string text2 = this._getFormatString(downCount / 3600 % 24);
 			string text3 = this._getFormatString(downCount / 60 % 60);
-			// Shows days only for two days or more; otherwise hours and minutes are shown, with
-			// hours wrapping past 24.
-			if (downCount / 86400 > 1)
+			// Shows the days for a day or more; otherwise hours and minutes are shown.
+			if (downCount / 86400 >= 1)
 			{
 				UIHelper.SetData(uINode4, text);
 			}

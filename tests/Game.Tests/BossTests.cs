@@ -25,7 +25,7 @@ public class BossTests
         {
             Assert.Contains("Menu_Desc: \"sidebar.quest.boss\"", QuestTests.Shown());
             OpenBossList(game);
-            Assert.Contains("boss_time: \"boss.downcount.undying\"", QuestTests.Shown());
+            Assert.Contains("boss_time: \"Undying\"", QuestTests.Shown());
 
             game.Click("bossdetail");
             game.RunUntil(() => game.Top == "bossdamagerank");

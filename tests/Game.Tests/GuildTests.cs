@@ -71,7 +71,7 @@ public class GuildTests
             Assert.Equal("Blue_Foxes", Sent(game, "createGuild", "name"));
             Assert.Equal("2", Sent(game, "createGuild", "type"));
             Assert.Equal("2", Sent(game, "editCrest", "crestShapeId"));
-            Assert.Contains("mp_TitleValue: \"guild.title.leader\"", Shown);
+            Assert.Contains("mp_TitleValue: \"Leader\"", Shown);
         }
     }
 
@@ -90,7 +90,7 @@ public class GuildTests
 
             Assert.Equal("Iron", Sent(game, "lookupGuild", "prefix"));
             Assert.Equal("501", Sent(game, "join", "guildId"));
-            Assert.Contains("mp_TitleValue: \"guild.title.member\"", Shown);
+            Assert.Contains("mp_TitleValue: \"Member\"", Shown);
         }
     }
 

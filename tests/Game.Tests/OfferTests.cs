@@ -67,6 +67,19 @@ public class OfferTests
     }
 
     [Fact]
+    public void AnEventWithADayAndAnHourLeftShowsTheDay()
+    {
+        using (GameRun game = Start())
+        {
+            game.LogIn();
+            Tap(game, "EventCenterBtn");
+            game.RunUntil(() => game.Top == "eventCenter" && !string.IsNullOrEmpty(game.Text("eventItemGrid[0]/id_Time")));
+            // The summon event has 90000 s left.
+            Assert.Equal("1arena.listitem.downcount.day", game.Text("eventItemGrid[0]/id_Time"));
+        }
+    }
+
+    [Fact]
     public void OffersPastTheirEndTimeGoAndTheToolClosesWithTheLast()
     {
         using (GameRun game = Start(Offers))

@@ -55,7 +55,7 @@ public class PlayerInfoTests
             Assert.True(Shows("WorldNameValue: \"world.name.2\""));
 
             Tap(game, "ItemList[1]");
-            game.RunUntil(() => Shows("\"serverlist.warning6\""));
+            game.RunUntil(() => Shows("\"You have no character on world.name.2. Start one there?\""));
             Tap(game, "ButtonOK");
             game.RunUntil(() => game.Top == "selectserver");
             Assert.Equal("2", game.server.Requests.Last(r => r.Id == "changeLoginServer").Fields["desiredWorld"]);
@@ -68,7 +68,7 @@ public class PlayerInfoTests
         using (GameRun game = new GameRun())
         {
             OpenWorldChange(game);
-            string[] refusals = { "serverlist.warning1", "serverlist.warning2", "serverlist.warning5" };
+            string[] refusals = { "serverlist.warning1", "world.name.3 cannot be entered now.", "world.name.4 takes no new players." };
             int[] worlds = { 0, 2, 3 };
             for (int i = 0; i < worlds.Length; i++)
             {

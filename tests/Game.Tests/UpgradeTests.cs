@@ -98,8 +98,9 @@ public class UpgradeTests
             game.Drag("CardList[0]", "ID_MainCardPanel");
             Assert.Equal("100", game.Text("SellCard_Gold"));
             game.Click("SellCard_Sell", "confirmDialoge");
+            Assert.Equal("Sell 1 card(s) for 100 gold?", game.Text("ConfirmDialoge_Desc"));
             game.Click("ButtonOK");
-            game.RunUntil(() => game.Text("ConfirmDialoge_Desc") == "sell.success");
+            game.RunUntil(() => game.Text("ConfirmDialoge_Desc") == "Sold for 200 gold.");
             Assert.Equal("4", game.Sent("sellCard")["cards"]);
         }
     }
