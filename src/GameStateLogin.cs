@@ -4,8 +4,8 @@ using Newtonsoft.Json.Linq;
 
 /// <summary>
 /// Logs the account in with the ids kept from the last login (KID). The reply fills the global
-/// stores; the ids and the app data it gives are kept, and the player goes on to the tutorial when it was broken
-/// off before the faction choice, or else home.
+/// stores; the ids and the app data it gives are kept, and the player goes on to the tutorial
+/// when it was broken off before the faction choice, or else home.
 /// </summary>
 public class GameStateLogin : GameState
 {

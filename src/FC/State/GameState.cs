@@ -65,7 +65,10 @@ namespace FC.State
         {
         }
 
-        /// <summary>Follows OnEnter once the state is entered, and comes before OnContinued when it is on top again.</summary>
+        /// <summary>
+        /// Follows OnEnter once the state is entered, and comes before OnContinued when it is on
+        /// top again.
+        /// </summary>
         protected virtual void OnShow()
         {
         }
