@@ -164,8 +164,8 @@ public class ABP : MonoBehaviour
         {
             // Adds one point per full recoverSpeed seconds since recoverTime, e.g. cur 5, 130
             // seconds elapsed, speed 60 gives 7, then clamped to [0, maxValue]. A speed of zero
-            // throws here.
-            curRealTimeValue = curValue + (FC.Time.Now - recoverTime) / recoverSpeed;
+            // adds no points.
+            curRealTimeValue = recoverSpeed != 0 ? curValue + (FC.Time.Now - recoverTime) / recoverSpeed : curValue;
         
             curRealTimeValue = Mathf.Clamp(curRealTimeValue, 0, maxValue);
         }
@@ -173,7 +173,7 @@ public class ABP : MonoBehaviour
 
         // Seconds left until the next point; ranges from 1 to recoverSpeed, e.g. 130 elapsed at
         // speed 60 gives 50. Computed even during FTE, where the value itself is frozen.
-        countDownTime = recoverSpeed - (FC.Time.Now - recoverTime) % recoverSpeed;
+        countDownTime = recoverSpeed != 0 ? recoverSpeed - (FC.Time.Now - recoverTime) % recoverSpeed : 0;
 
         updateUI();
     }

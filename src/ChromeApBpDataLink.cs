@@ -61,8 +61,8 @@ public class ChromeApBpDataLink : UIDataLink
 
             if (datalistO != null)
             {
-                // Missing or unparsable fields become 0; a zero recover speed then breaks the
-                // division in ABP.
+                // Missing or unparsable fields become 0; a zero recover speed then adds no points in
+                // ABP.
                 int curAP = FC.Util.ParseInt(datalistO["curAP"], 0);
                 int maxAP = FC.Util.ParseInt(datalistO["maxAP"], 0);
                 int apTime = FC.Util.ParseInt(datalistO["aptime"], 0);
