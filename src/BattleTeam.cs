@@ -440,8 +440,8 @@ public class BattleTeam : UIDataLink
                 data_["buff"] = buffs;
             }
             string buffID = buff["buffId"].ToString();
-            // Stacking writes the summed count back into the incoming buff, not into the stored
-            // copy. CaculateBuff then applies that running total.
+            // Stacking writes the summed count into the stored copy. CaculateBuff then applies
+            // only the incoming increment.
             if( buffs.Property(buffID)!=null )
             {
                 JObject oBuff = buffs[buffID] as JObject;
@@ -449,11 +449,11 @@ public class BattleTeam : UIDataLink
                 buffNum += Util.ParseInt(buff["buffNum"],0);
 
                 //叠加
-                (buff["buffNum"] as JValue).Value = buffNum;
+                oBuff["buffNum"] = buffNum;
+                SyncBuffList();
                 CaculateBuff(buff);
 
-                // Stacking exits early, so the effect is not shown again and the stored buff keeps
-                // its earlier buffNum.
+                // Stacking exits early, so the effect is not shown again.
                 yield break;
             }
             else
