@@ -51,6 +51,7 @@ public class BossItemLink : UIDataLink
 			mBossId = rewardData.Value<int>("cardId");
 			var count = rewardData.Value<string>("downCount");
 			var dieTime = rewardData.Value<int>("dieTime");
+			mCanBattle = true;
 			// A downCount of "-1" shows the undying label with no timer, and mCanBattle stays
 			// true.
 			if (count == "-1")
