@@ -27,6 +27,8 @@ public class ComboItemDatalink : UIDataLink
         skill = node.GetUINode("comboIcon") as UISpriteAtlas;
         skillRarity = node.GetUINode("rarity") as UISpriteAtlas;
         var btnUINode = node.GetUINode("ComboPanel");
+        data = null;
+        skillVo = null;
 
         if (ds != null)
         {
@@ -69,6 +71,11 @@ public class ComboItemDatalink : UIDataLink
         {
             UIEventListener.Get(btnUINode.gameObject).onClick = OnClickComboItem;
             UIEventListener.Get(btnUINode.gameObject).parameter = data;
+        }
+        else if (data == null)
+        {
+            UIEventListener.Get(btnUINode.gameObject).onClick = null;
+            UIEventListener.Get(btnUINode.gameObject).parameter = null;
         }
 
         SetSkillSprite();
