@@ -349,6 +349,7 @@ public class CommonItemDataLink : UIDataLink
         mSpriteGroup.gameObject.SetActive(true);
         if (mType == 1)
         {
+            mSpriteGroup.atlasName = "Item";
             int result = mItemId;
             ItemData data = ItemUtil.GetItemData(mItemId);
             if (data != null && data.imgID > 0)
@@ -379,6 +380,7 @@ public class CommonItemDataLink : UIDataLink
             mGrid.gameObject.SetActive(false);
             if (mCard != null)
                 mCard.gameObject.SetActive(false);
+            nCardID = string.Empty;
         }
         else if (mType == 2)
         {
@@ -402,6 +404,7 @@ public class CommonItemDataLink : UIDataLink
         }
         else if (mType == 3)
         {
+            mOTATexture.gameObject.SetActive(false);
             mSpriteGroup.atlasName = "Resource";
             mSpriteGroup.spriteName = GetResourceNameByID(mItemId);
             mGrid.gameObject.SetActive(false);
