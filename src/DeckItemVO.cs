@@ -19,11 +19,11 @@ public class DeckItemVO
     public int clan
     {
         get { return clan_; }
-        // Any value above 2 is stored as 2, and everything else, including 0 and 2, is stored as
+        // Any value of 2 or above is stored as 2, and everything else, including 0, is stored as
         // 1.
         set
         {
-            clan_ = value > 2 ? 2 : 1;
+            clan_ = value >= 2 ? 2 : 1;
         }
     }
     public int gender; // 0 男 1女 2未知
