@@ -753,24 +753,24 @@ public class GameInventoryState : GameState
                 }
                 string str = inventory[i].ToString() + ",";
                 // Only a count above one stack's size is split; a zero stack size (unknown item)
-                // keeps the server entry as is. Note that str is overwritten on each pass, so only
-                // the last built entry is appended.
+                // keeps the server entry as is. When split, str is rebuilt from all the built
+                // entries, and every one of them is appended.
                 if (numType > itemPerStack && itemPerStack != 0)
                 {
                     // Example: count 25 with stack 10 gives remainder 5 and divideNum 2. Each
                     // buildItem call also adds one to the slot count.
                     int remainder = numType % itemPerStack;
-                    for (int j = 0; j < remainder; j++)
+                    int divideNum = numType / itemPerStack;
+                    str = string.Empty;
+                    for (int j = 0; j < divideNum; j++)
                     {
-                        str = buildItem(assetType, assetId, itemPerStack);
+                        str += buildItem(assetType, assetId, itemPerStack);
                         mCurrentItemNumber++;
                     }
 
-                    int divideNum = numType / itemPerStack;
-
-                    if (divideNum > 0)
+                    if (remainder > 0)
                     {
-                        str = buildItem(assetType, assetId, divideNum);
+                        str += buildItem(assetType, assetId, remainder);
                         mCurrentItemNumber++;
                     }
 

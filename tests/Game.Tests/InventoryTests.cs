@@ -1,3 +1,5 @@
+using System.IO;
+using GameServer;
 using Xunit;
 
 /// <summary>
@@ -30,6 +32,25 @@ public class InventoryTests
             game.Click("card_tab_btn");
             Assert.Equal("card.name.1004", game.Text("iv_item_root[0]/cardName"));
             Assert.Equal("card.name.1005", game.Text("iv_item_root[1]/cardName"));
+        }
+    }
+
+    [Fact]
+    public void ACountAboveTheStackSizeShowsFullStacksAndThenTheRest()
+    {
+        string dir = Directory.CreateTempSubdirectory("inventory").FullName;
+        File.WriteAllText(Path.Combine(dir, "getPrivateInventory.json"),
+            File.ReadAllText(Path.Combine(HttpStandIn.DefaultRepliesDir, "getPrivateInventory.json")).Replace("\"subType\": 1, \"count\": 2", "\"subType\": 1, \"count\": 25"));
+        using (GameRun game = new GameRun(dir))
+        {
+            game.LogIn();
+            game.Click("Menu_List[5]");
+            game.RunUntil(() => !string.IsNullOrEmpty(game.Text("iv_item_root[1]/itemNum")));
+            Assert.Equal("X10", game.Text("iv_item_root[0]/itemNum"));
+            Assert.Equal("X10", game.Text("iv_item_root[1]/itemNum"));
+            Assert.Equal("X5", game.Text("iv_item_root[2]/itemNum"));
+            Assert.Equal("X2", game.Text("iv_item_root[3]/itemNum"));
+            Assert.Equal("7/20", game.Text("iv_info"));
         }
     }
 
