@@ -274,9 +274,9 @@ public class GameStateBattle : GameState
         else
         {
             nodeRival.gameObject.SetActive(true);
-            // selfNums is reused for the rival side without being cleared, but every slot whose
-            // "cards" path exists is overwritten; a slot with no "cards" keeps its self-side
-            // count.
+            // selfNums is reused for the rival side and cleared first, so a slot with no "cards"
+            // counts as empty.
+            Array.Clear(selfNums, 0, selfNums.Length);
             selfNum = 0;
             for (int i = 1; i <= 3; i++)
             {
@@ -310,6 +310,10 @@ public class GameStateBattle : GameState
                 if (i <= 3 - selfNum)
                 {
                     combatScreen_.GetUINode("ID_Right_Team" + i).gameObject.SetActive(false);
+                }
+                else
+                {
+                    combatScreen_.GetUINode("ID_Right_Team" + i).gameObject.SetActive(true);
                 }
             }
         }
