@@ -1001,7 +1001,8 @@ class GameStateChatDialoge : GameState,PrivetorLab.NewInput.IKInputTarget,IActio
                 // The unsent text is kept so reopening the keyboard shows it again and a later
                 // send can use it.
                 realChatStr = text;
-                iosInput.firstShowStr = realChatStr;
+                if (iosInput != null)
+                    iosInput.firstShowStr = realChatStr;
                 keyBoardIsShow = false;
                 if (text == string.Empty)
                 {
