@@ -375,7 +375,7 @@ public class GameStateEnhanceCard : GameStateUpgradeBaseState
 			DeckItemVO vo = UIEventListener.Get(obj).parameter as DeckItemVO;
 			UpdateData(sacrificeCards, ListOption.ADD, vo);
 			UpdateData(selectedCards, ListOption.DELETE, vo);
-			UpdateEnhanceDetailInfo(enhanceCardDetail.mainInfo);
+			UpdateEnhanceDetailInfo(baseCard);
 			if (baseCard != null && selectedCards.list != null && selectedCards.list.Count > 0)
 			{
 				SetButtonEnable(enhanceButton, true);

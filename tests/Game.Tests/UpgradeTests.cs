@@ -35,6 +35,21 @@ public class UpgradeTests
     }
 
     [Fact]
+    public void ACardDraggedBackOutOfTheFeedLeavesTheBaseCardAsItWas()
+    {
+        using (GameRun game = OpenUpgrade())
+        {
+            game.Drag("CardList[0]", "ID_MainCardPanel");
+            game.Drag("CardList[0]", "ID_MainCardPanel");
+            Assert.Equal("4", game.Text("EnhanceCard_BaseCard/cardLevel"));
+
+            game.Drag("EnhanceCard_SelectedCardList[0]", "CardList[0]");
+            Assert.Null(game.Text("EnhanceCard_SelectedCardList[0]/cardName"));
+            Assert.Equal("3", game.Text("EnhanceCard_BaseCard/cardLevel"));
+        }
+    }
+
+    [Fact]
     public void NoMoreCardIsFedOnceTheBaseCardWouldReachItsMaxLevel()
     {
         using (GameRun game = new GameRun())
