@@ -48,9 +48,9 @@ class GameStateGuildCreate : GameState
         if (this.guildData == null)
         {
             FC.Debug.LogWarning("The guildData is null! Cann't enter GuildCreate!");
-            // PopState does not return from this method, so the rest of OnEnter still runs with
-            // guildData null.
+            // PopState does not return from this method, so OnEnter returns right after it.
             PopState();
+            return;
         }
 
         UIScreen root = CreateScreen(StateName);
