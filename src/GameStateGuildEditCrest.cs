@@ -81,8 +81,9 @@ class GameStateGuildEditCrest : GameState
         if (this.guildData == null || this.guildData.guildInfo == null)
         {
             FC.Debug.LogWarning("The guildData is null! Cann't enter GuildEditCrest!");
-            // Execution continues after PopState, so a null guildData fails on the reads below.
+            // Nothing below can run without guildData, so the state is popped and entry stops here.
             PopState();
+            yield break;
         }
 
         RegisterDataStores();
@@ -276,8 +277,10 @@ class GameStateGuildEditCrest : GameState
         }
         else
         {
-            //只有颜色不同的话直接关闭界面不走后台
-            if (curSetting.IsEqualExceptColor(lastSetting))
+            //完全相同的话直接关闭界面不走后台
+            if (curSetting.IsEqualExceptColor(lastSetting)
+                && curSetting.crestBaseColorID == lastSetting.crestBaseColorID
+                && curSetting.crestPrimaryColorID == lastSetting.crestPrimaryColorID)
             {
                 PopState();
             }

@@ -222,6 +222,26 @@ public class GuildTests
     }
 
     [Fact]
+    public void ACrestWithOnlyANewColourIsSaved()
+    {
+        string white = Directory.CreateTempSubdirectory("white").FullName;
+        File.WriteAllText(Path.Combine(white, "getGuild.json"),
+            File.ReadAllText(Path.Combine(HttpStandIn.DefaultRepliesDir, "getGuild.json")).Replace("\"crestBaseColor\": 1", "\"crestBaseColor\": 2"));
+        using (GameRun game = new GameRun(white))
+        {
+            OpenGuild(game, "[GuildMain]");
+            Touch(game, "mp_editCrestBtn", "[GuildEditCrest]");
+            game.Click("BaseColorEdit");
+            game.RunUntil(() => UITouch.FindTopmost("baseColorList[0]") != null);
+            game.Click("baseColorList[0]");
+            game.Click("SaveBtn");
+
+            game.RunUntil(() => game.server.Requests.Any(r => r.Id == "editCrest"), 5);
+            Assert.Equal("1", Sent(game, "editCrest", "crestBaseColor"));
+        }
+    }
+
+    [Fact]
     public void GuildNamesShorterThanThreeOrLongerThanSixteenAreRefused()
     {
         using (GameRun game = new GameRun(NoGuild))
