@@ -40,8 +40,7 @@ public class GameStateMenu : GameState
     public class MenuData
     {
         /// <summary>
-        /// Read by ProcessBuyGemsBtn, so data must never be null on enter. A null MenuData would
-        /// throw there.
+        /// Read by ProcessBuyGemsBtn. A null MenuData hides the buy gems button there.
         /// </summary>
         public bool bShowBuyGems = false;//保留字段, 为了兼容现有逻辑
         public List<MenuDataItem> options = new List<MenuDataItem>();        
@@ -114,8 +113,8 @@ public class GameStateMenu : GameState
 
         //仅在数据源变化时更新数据
         MenuData lData = data as MenuData;
-        // A null or wrong-typed data keeps the stored list, but it still reaches ProcessBuyGemsBtn
-        // and throws there.
+        // A null or wrong-typed data keeps the stored list and hides the buy gems button in
+        // ProcessBuyGemsBtn.
         if (lData != null)
         {
             GetDataStore(DataStore_Menulist).SetValue(string.Empty, data);
@@ -294,7 +293,7 @@ public class GameStateMenu : GameState
         UIGeneralNodeLink.Link(node1, "playerinfo", "gems");
         
         UINode node2 = screen.GetUINode( "BuyGems");
-        node2.gameObject.SetActive(data.bShowBuyGems);
+        node2.gameObject.SetActive(data != null && data.bShowBuyGems);
         UIEventListener eventListener = UIEventListener.Get( node2.gameObject);
         eventListener.onClick = OnBuyGems;
     }
