@@ -511,7 +511,7 @@ public class GameStateVersus : global::FC.State.GameState
 			return global::PlayerInfoUtil.curRealTimeBP >= global::UnityEngine.Mathf.Min(value, global::PlayerInfoUtil.totalCost);
 		}
 		// Later guild boss waves, those with index above 1, skip the BP requirement.
-		int value2 = jObject.Value<int>("guildBoss.waveIndex");
+		int value2 = global::FC.Util.ParseInt(jObject.SelectToken("guildBoss.waveIndex"));
 		if (value2 > 1)
 		{
 			return true;
