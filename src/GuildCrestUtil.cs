@@ -12,11 +12,12 @@ public static class GuildCrestUtil
     static List<string> OTA_GuildPathList = new List<string>();
 
     /// <summary>
-    /// Appends to one shared static list on every call, so each call adds the four paths again and
-    /// returns that same list to every caller.
+    /// Refills one shared static list with the four paths on every call and returns that same list
+    /// to every caller.
     /// </summary>
     public static List<string> GetGuildCrestOtaPath()
     {
+        OTA_GuildPathList.Clear();
         OTA_GuildPathList.Add(OTA_CrestPreviewPath);
         OTA_GuildPathList.Add(OTA_ShapeItemPath);
         OTA_GuildPathList.Add(OTA_StyleItemPath);
