@@ -198,15 +198,15 @@ public static class ItemUtil
 				maxCount = IDToMaxCount[itemId];
 			}
 			
-			// Split stacks are counted as remainder plus one. For example, count 25 with stack 10
-			// gives 5 + 1 = 6, not 3 slots. A count equal to the stack counts as 1.
+			// Split stacks are counted by ceiling division. For example, count 25 with stack 10
+			// gives 2 + 1 = 3 slots. A count equal to the stack counts as 1.
 			if (count > maxCount && maxCount != 0)
 			{
 				int mod = count % maxCount;
-				totalSlotCount += mod;
-
 				int quo = count / maxCount;
-				if (quo > 0)
+				totalSlotCount += quo;
+
+				if (mod > 0)
 				{
 					totalSlotCount ++;
 				}
