@@ -259,8 +259,11 @@ public class LoginMessageDataLink : UIDataLink
 		if(hasNewMessage(out nIndex))
 		{
 			Visiable = true;
-			m_nIndex = nIndex;
-			SetCurrInfo(m_nIndex);
+			if(Visiable)
+			{
+				m_nIndex = nIndex;
+				SetCurrInfo(m_nIndex);
+			}
 		}
 		else if(m_OpenState && hasMessage)
 		{
