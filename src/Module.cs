@@ -47,10 +47,10 @@ public static class Module
         switch (name)
         {
             case MiniGame:
-                // Here obj must be a string; a null or non-string obj makes Replace throw.
+                // Here obj should be a string; a null or non-string obj leaves miniNum at 0.
                 string miniGameStr = obj as string;
                 string miniGameStrPre = "MiniGame_";
-                string miniID = miniGameStr.Replace(miniGameStrPre, string.Empty);
+                string miniID = miniGameStr != null ? miniGameStr.Replace(miniGameStrPre, string.Empty) : string.Empty;
                 int miniNum = 0;
                 // A suffix that is not a number leaves miniNum at 0.
                 int.TryParse(miniID, out miniNum);
