@@ -781,6 +781,7 @@ public partial class QuestExplore : GameState
                 if (mBossBattleNotLoadScane)
                 {
                     UnloadScene(mCurrentLoadScene);
+                    mCurrentLoadScene = string.Empty;
                     mSC = null;
                     mBossBattleNotLoadScane = false;
                 }
