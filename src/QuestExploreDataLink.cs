@@ -23,10 +23,10 @@ public class QuestExploreDataLink : UIDataLink
             return;
         }
 
-        // Progress is used both as the bar value and as a whole percent, so 40 reads "40%".
+        // Progress is a whole percent, so 40 reads "40%"; the bar takes it as a 0..1 fraction.
         int progress = row.Value<int>("progress");
         mNextLevel = row.Value<string>("nextId");
-        mProgress.SetProgress(progress);
+        mProgress.SetProgress(progress / 100f);
         mProgressLabel.text = progress + "%";
         // Name key is built from the row id, e.g. id "3" looks up "quest.map.name.3"; a missing
         // key falls back to an empty string.
