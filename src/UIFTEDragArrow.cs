@@ -112,9 +112,8 @@ public class UIFTEDragArrow : MonoBehaviour
         // width of 50.
         size.x = dir.magnitude;
         selfNode_.size = size;
-        // Vector2.Angle is unsigned (0 to 180), so targets above and below the same line get the
-        // same rotation.
-        selfNode_.rotation = Vector2.Angle(Vector2.right, dir);
+        // The signed angle (-180 to 180) tells targets above and below the same line apart.
+        selfNode_.rotation = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
         if (dir.x < 0)
         {
             // The hand is flipped when the target lies to the left of the start.

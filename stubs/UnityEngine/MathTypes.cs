@@ -22,6 +22,7 @@ namespace UnityEngine
         public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);   // halves to even, like the engine
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+        public static float Atan2(float y, float x) => MathF.Atan2(y, x);
 
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime) =>
             SmoothDamp(current, target, ref currentVelocity, smoothTime, float.PositiveInfinity, Time.deltaTime);
