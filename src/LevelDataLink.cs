@@ -103,7 +103,7 @@ public class LevelDataLink : UIDataLink {
                 int costAP = (int)obj.Value<int>("costAP");
                 mCurrentLevelCost = costAP;
                 mId = obj.Value<string>("id");
-                mProgressBar.SetProgress(progress);
+                mProgressBar.SetProgress(progress / 100f);
                 mProgresText.text = progress.ToString() + "%";
                 mCostAPText.text = "-" + costAP.ToString();
                 mAreaName.text = StringUtil.GetString("quest.map.name." + mId, string.Empty);
