@@ -1,5 +1,5 @@
 // Stand-in for the game's chat server (the real one is not rebuilt): a relay on 127.0.0.1 that speaks
-// ChatSocket's frames (notes/data_net.md §5): int32 type, int32 body length (both big-endian), then
+// ChatSocket's frames: int32 type, int32 body length (both big-endian), then
 // the UTF-8 body. It acknowledges a login (type 10, body {}), takes info updates (15) and ticks (60),
 // relays a group message (20) to the group's other members and a whisper (30) to its user, each as a
 // RecvContent {msg, group, ts, userInfo}, and prints what it gets ([chat] ...) like the HTTP side.

@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 24: what the app does when the server demands it (logic error, restart, maintenance, forced
+/// What the app does when the server demands it (logic error, restart, maintenance, forced
 /// upgrade: variant players whose event center reply at home carries the demand), on a refused
 /// login, on a transport failure, on the back key and on a resume a day after login.
 /// </summary>

@@ -3,7 +3,7 @@ using FC.UI;
 using Xunit;
 
 /// <summary>
-/// Job 14: the arena lobby from home, and the arena tournament's rewards.
+/// The arena lobby from home, and the arena tournament's rewards.
 /// </summary>
 [Collection("Engine")]
 public class ArenaTests

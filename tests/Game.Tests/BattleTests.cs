@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 
 /// <summary>
-/// Job 13: a fight from a quest level's boss (Versus, Battle, PVEResult) and from the arena
+/// A fight from a quest level's boss (Versus, Battle, PVEResult) and from the arena
 /// (PVPResult), played on the engine's frames from the battle reply; and the battle's rules.
 /// </summary>
 [Collection("Engine")]

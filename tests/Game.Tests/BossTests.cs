@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 
 /// <summary>
-/// Job 11: the boss list the quest map opens, its damage ranking and the boss entrance effect
+/// The boss list the quest map opens, its damage ranking and the boss entrance effect
 /// (the fight itself starts with getVSInfo and belongs to the battle's tests).
 /// </summary>
 [Collection("Engine")]

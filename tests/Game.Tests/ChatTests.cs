@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 17 (chat over the chat relay) and job 25 (the chat socket test harness), and the relay's
+/// Chat over the chat relay, the chat socket test harness, and the relay's
 /// frame rules.
 /// </summary>
 [Collection("Engine")]

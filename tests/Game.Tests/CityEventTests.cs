@@ -2,7 +2,7 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// Job 12: a city event on the quest map: its reward tiers and rankings (player and guild tabs),
+/// A city event on the quest map: its reward tiers and rankings (player and guild tabs),
 /// and the reward a move reaches.
 /// </summary>
 [Collection("Engine")]

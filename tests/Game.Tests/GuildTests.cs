@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 15 and 16: the guild through the sidebar's guild entry (gate, create, join, main, crest,
+/// The guild through the sidebar's guild entry (gate, create, join, main, crest,
 /// invite, shop, add gold, another guild's info) and the guild summon boss; then the permission,
 /// crest, name and shop rules they rest on.
 /// </summary>

@@ -3,7 +3,7 @@ using GameServer;
 using Xunit;
 
 /// <summary>
-/// Job 5, the inventory (sidebar "inventory"): items and gift cards; using an item.
+/// The inventory (sidebar "inventory"): items and gift cards; using an item.
 /// </summary>
 [Collection("Engine")]
 public class InventoryTests

@@ -2,7 +2,7 @@ using Xunit;
 using static JobSteps;
 
 /// <summary>
-/// Job 19: the mail box from the sidebar.
+/// The mail box from the sidebar.
 /// </summary>
 [Collection("Engine")]
 public class MailTests

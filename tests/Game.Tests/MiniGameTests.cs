@@ -4,7 +4,7 @@ using FC.UI;
 using Xunit;
 
 /// <summary>
-/// Job 22: the mini game from its event center link: three chests, a round, the reward kept or
+/// The mini game from its event center link: three chests, a round, the reward kept or
 /// dismissed in the confirm dialog.
 /// </summary>
 [Collection("Engine")]

@@ -8,7 +8,7 @@ using Xunit;
 using static JobSteps;
 
 /// <summary>
-/// Job 21: the offer tool (opened by the home heartbeat and by its event center link), the
+/// The offer tool (opened by the home heartbeat and by its event center link), the
 /// beginner offer and the event center. The player "offers" has both offers.
 /// </summary>
 [Collection("Engine")]

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Xunit;
 
 /// <summary>
-/// Job 4, the party (sidebar "party"): the editor, column drags, saved line-ups, card profile,
+/// The party (sidebar "party"): the editor, column drags, saved line-ups, card profile,
 /// combo info and team bonus; and the squad column slot rules.
 /// </summary>
 [Collection("Engine")]

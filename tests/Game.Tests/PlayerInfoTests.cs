@@ -4,7 +4,7 @@ using Xunit;
 using static JobSteps;
 
 /// <summary>
-/// Job 18: a player's profile from the guild member list (block, unblock, write a mail) and the
+/// A player's profile from the guild member list (block, unblock, write a mail) and the
 /// player's own profile from the city event ranking (change world).
 /// </summary>
 [Collection("Engine")]

@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 
 /// <summary>
-/// Job 10: the quest map, exploring a level, and what a move brings (the quest command queue).
+/// The quest map, exploring a level, and what a move brings (the quest command queue).
 /// </summary>
 [Collection("Engine")]
 public class QuestTests

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 23: the settings from the sidebar (sound toggles, language, partner promotion, game center),
+/// The settings from the sidebar (sound toggles, language, partner promotion, game center),
 /// and the rate prompt.
 /// </summary>
 [Collection("Engine")]

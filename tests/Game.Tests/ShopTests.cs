@@ -4,7 +4,7 @@ using Xunit;
 using static JobSteps;
 
 /// <summary>
-/// Job 20: the item shop from the sidebar, and gems through the payment stand-in, which never pays.
+/// The item shop from the sidebar, and gems through the payment stand-in, which never pays.
 /// </summary>
 [Collection("Engine")]
 public class ShopTests

@@ -2,7 +2,7 @@ using FC;
 using Xunit;
 
 /// <summary>
-/// Job 1: from the program's start to home.
+/// From the program's start to home.
 /// </summary>
 [Collection("Engine")]
 public class StartTests

@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 
 /// <summary>
-/// Job 9, summoning (sidebar "summon"): once, ten times (the offers of the player in
+/// Summoning (sidebar "summon"): once, ten times (the offers of the player in
 /// stubs/GameServer/players/tenSummon), summons the player cannot pay for; and the cost checks.
 /// </summary>
 [Collection("Engine")]

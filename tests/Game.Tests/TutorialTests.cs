@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 
 /// <summary>
-/// Job 2: a new player (stubs/GameServer/players/new: race 0, tutorial not done) is led through
+/// A new player (stubs/GameServer/players/new: race 0, tutorial not done) is led through
 /// the story, picks a faction, and is guided step by step until the tutorial ends at home.
 /// </summary>
 [Collection("Engine")]

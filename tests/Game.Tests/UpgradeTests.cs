@@ -2,7 +2,7 @@ using Newtonsoft.Json.Linq;
 using Xunit;
 
 /// <summary>
-/// Jobs 6 to 8 (sidebar "upgrade", and its side menu): enhance, evolve, sell; and their card checks.
+/// Enhance, evolve and sell (sidebar "upgrade", and its side menu), and their card checks.
 /// </summary>
 [Collection("Engine")]
 public class UpgradeTests
