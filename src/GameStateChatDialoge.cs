@@ -789,9 +789,10 @@ class GameStateChatDialoge : GameState,PrivetorLab.NewInput.IKInputTarget,IActio
                 if (acGroups != null && acGroups.Length > 0)
                 {
                     ch_Global = acGroups[0];
-                    // The alliance channel is taken only when the server lists more than two
-                    // groups. With exactly two, ch_Alliance stays empty, and OnChannelUpdate then
-                    // hides both tab panels and forces the global channel.
+                    // The list ends with the "NULL" entry that ChatSocket adds, so the alliance
+                    // channel is taken only when the server lists two groups. With one, ch_Alliance
+                    // stays empty, and OnChannelUpdate then hides both tab panels and forces the
+                    // global channel.
                     if (acGroups.Length > 2)
                     {
                         ch_Alliance = acGroups[1];

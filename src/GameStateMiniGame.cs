@@ -58,9 +58,9 @@ public class GameStateMiniGame : GameState
             GameStateMiniGame pMy = Facade.Instance.stateManager.GetState(StateName) as GameStateMiniGame;
             pMy.m_miniGameVO = value;
             MiniGameVO vo = pMy.m_miniGameVO;
-            // The server's 1-based chosen position is swapped into slot 0, so reward[0] holds the
-            // picked reward afterwards; e.g. position 3 swaps reward[2] with reward[0]. Position
-            // 1, 0 or out of range leaves the array as it is.
+            // The reward won comes in slot 0 and is swapped into the server's 1-based chosen
+            // position, the chest that was opened; e.g. position 3 swaps reward[2] with reward[0].
+            // Position 1, 0 or out of range leaves the array as it is.
             int index = vo != null ? vo.position - 1 : 0; // 将提交的选项移动到默认的第一个
             // index > 0 skips the no-op swap for position 1 and also guards position 0, which
             // would give index -1.
@@ -135,8 +135,8 @@ public class GameStateMiniGame : GameState
         switch(id)
         {
             case "getMiniGame":
-                // Assigning through the property, not the field, so the chosen reward is swapped
-                // to slot 0 before the store is updated and the bound nodes refresh.
+                // Assigning through the property, not the field, so the reward won is swapped to
+                // the chosen slot before the store is updated and the bound nodes refresh.
                 miniGameVO = JSON.ParseObject <MiniGameVO>(data.ToString());
                 // The store must be set after parsing; the cost and option links read from it.
                 GetDataStore(MiniGameDataStore).SetValue(string.Empty, m_miniGameVO);
@@ -164,8 +164,7 @@ public class GameStateMiniGame : GameState
                 miniGameVO = JSON.ParseObject<MiniGameVO>(data.ToString());
                 DataStoreClass<MiniGameVO> store = GetDataStore(MiniGameDataStore) as DataStoreClass<MiniGameVO>;
                 store.SetValue(string.Empty, m_miniGameVO);
-                // Index 0 is passed because the setter above has moved the selected reward into
-                // slot 0.
+                // The index is not used: with a vo, the chest to open is taken from its position.
                 m_DataLink.OnSelecScuess(m_miniGameVO, 0);
                 return true;
 
@@ -555,8 +554,7 @@ public class GameStateMiniGameConfirm : GameState
             if (GameStateMiniGame.miniGameVO != null && GameStateMiniGame.miniGameVO.position > 0)
             {
                 // The reward is bound through the store path with the 1-based position turned into
-                // an index. This reads the same slot that the miniGameVO setter may have swapped
-                // into reward[0], so the two can disagree when position is above 1.
+                // an index: the opened chest's slot, where the miniGameVO setter put the reward won.
                 CommonItemDataLink.Link(m_rewardRef.refObject, GameStateMiniGame.MiniGameDataStore, "reward[" + (GameStateMiniGame.miniGameVO.position - 1).ToString() + "]", false);
                 // Indexing here assumes reward has at least position entries; a shorter array
                 // throws.
