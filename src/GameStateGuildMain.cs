@@ -962,8 +962,8 @@ internal class GameStateGuildMain : GameState
                                 GuildEvent tmpEvent = guildEvents.events[j];
                                 if (tmpEvent != null)
                                 {
-                                    // Events of type 8 are left out of the feed.
-                                    if (tmpEvent.type == 8) { continue; }
+                                    // Announcements are left out of the feed.
+                                    if (tmpEvent.type == GuildEventType.GUILD_EDIT_ANNOUNCE) { continue; }
                                     eventItemList.list.Add(tmpEvent);
                                 }
                             }
