@@ -31,52 +31,40 @@ internal class GameStatePVPResult : global::FC.State.GameState
 	{
 		FC.DS.DataStore dataStore = FC.State.GameState.GetDataStore("DataStore_Battle");
 		FC.UI.UIScreen uIScreen = CreateScreen("PVPResult");
-		FC.UI.UILabel uILabel = uIScreen.GetUINode("ResultLable") as FC.UI.UILabel;
+		FC.UI.UILabel resultLabel = uIScreen.GetUINode("ResultLable") as FC.UI.UILabel;
 		// Only 1 and 2 set the title; any other winner value leaves the label as the screen prefab
 		// has it.
-		int value = dataStore.GetValue<int>("battle.winner");
-		if (value == 1)
+		int winner = dataStore.GetValue<int>("battle.winner");
+		if (winner == 1)
 		{
-			string value2 = global::StringUtil.GetString("pvp.result.title.victory");
-			uILabel.SetData(value2);
+			resultLabel.SetData(global::StringUtil.GetString("pvp.result.title.victory"));
 		}
-		else if (value == 2)
+		else if (winner == 2)
 		{
-			string value3 = global::StringUtil.GetString("pvp.result.title.defeat");
-			uILabel.SetData(value3);
+			resultLabel.SetData(global::StringUtil.GetString("pvp.result.title.defeat"));
 		}
-		FC.UI.UILabel uILabel2 = (uIScreen.GetUINode("ResultValue") as FC.UI.UILabel);
+		FC.UI.UILabel resultValue = uIScreen.GetUINode("ResultValue") as FC.UI.UILabel;
 		// The rows are taken by position: thirdResult[0] to [3] go to result, domination, streak
 		// bonus and total. Reordering the server list moves values between labels.
-		string value4 = dataStore.GetValue<string>("thirdResult[0].point");
-		uILabel2.SetData(value4);
-		FC.UI.UILabel uILabel3 = (uIScreen.GetUINode("DominationValue") as FC.UI.UILabel);
-		string value5 = dataStore.GetValue<string>("thirdResult[1].point");
-		uILabel3.SetData(value5);
-		FC.UI.UILabel uILabel4 = (uIScreen.GetUINode("StreakBounsValue") as FC.UI.UILabel);
-		string value6 = dataStore.GetValue<string>("thirdResult[2].point");
-		uILabel4.SetData(value6);
-		FC.UI.UILabel uILabel5 = (uIScreen.GetUINode("TotalPointsValue") as FC.UI.UILabel);
-		string value7 = dataStore.GetValue<string>("thirdResult[3].point");
-		uILabel5.SetData(value7);
-		FC.UI.UILabel uILabel6 = (uIScreen.GetUINode("SurvivalDesc") as FC.UI.UILabel);
-		string value8 = global::StringUtil.GetString("pvp.result.desc.survive");
-		uILabel6.SetData(value8);
-		FC.UI.UILabel uILabel7 = (uIScreen.GetUINode("StreakDesc") as FC.UI.UILabel);
-		string value9 = global::StringUtil.GetString("pvp.result.desc.streak");
-		uILabel7.SetData(value9);
-		FC.UI.UILabel uILabel8 = (uIScreen.GetUINode("TotalPoints") as FC.UI.UILabel);
-		string value10 = global::StringUtil.GetString("pvp.result.TotalPoints");
-		uILabel8.SetData(value10);
-		FC.UI.UILabel uILabel9 = (uIScreen.GetUINode("SurvivalLable") as FC.UI.UILabel);
-		string value11 = global::StringUtil.GetString("pvp.result.DominationBonus");
-		uILabel9.SetData(value11);
-		FC.UI.UILabel uILabel10 = (uIScreen.GetUINode("streakBonusLabel") as FC.UI.UILabel);
-		string value12 = global::StringUtil.GetString("pvp.result.CumulativePoints");
-		uILabel10.SetData(value12);
-		FC.UI.UILabel uILabel11 = (uIScreen.GetUINode("title_ArenaResult") as FC.UI.UILabel);
-		string value13 = global::StringUtil.GetString("pvp.result.BattleResults");
-		uILabel11.SetData(value13);
+		resultValue.SetData(dataStore.GetValue<string>("thirdResult[0].point"));
+		FC.UI.UILabel dominationValue = uIScreen.GetUINode("DominationValue") as FC.UI.UILabel;
+		dominationValue.SetData(dataStore.GetValue<string>("thirdResult[1].point"));
+		FC.UI.UILabel streakBonusValue = uIScreen.GetUINode("StreakBounsValue") as FC.UI.UILabel;
+		streakBonusValue.SetData(dataStore.GetValue<string>("thirdResult[2].point"));
+		FC.UI.UILabel totalPointsValue = uIScreen.GetUINode("TotalPointsValue") as FC.UI.UILabel;
+		totalPointsValue.SetData(dataStore.GetValue<string>("thirdResult[3].point"));
+		FC.UI.UILabel survivalDesc = uIScreen.GetUINode("SurvivalDesc") as FC.UI.UILabel;
+		survivalDesc.SetData(global::StringUtil.GetString("pvp.result.desc.survive"));
+		FC.UI.UILabel streakDesc = uIScreen.GetUINode("StreakDesc") as FC.UI.UILabel;
+		streakDesc.SetData(global::StringUtil.GetString("pvp.result.desc.streak"));
+		FC.UI.UILabel totalPoints = uIScreen.GetUINode("TotalPoints") as FC.UI.UILabel;
+		totalPoints.SetData(global::StringUtil.GetString("pvp.result.TotalPoints"));
+		FC.UI.UILabel survivalLabel = uIScreen.GetUINode("SurvivalLable") as FC.UI.UILabel;
+		survivalLabel.SetData(global::StringUtil.GetString("pvp.result.DominationBonus"));
+		FC.UI.UILabel streakBonusLabel = uIScreen.GetUINode("streakBonusLabel") as FC.UI.UILabel;
+		streakBonusLabel.SetData(global::StringUtil.GetString("pvp.result.CumulativePoints"));
+		FC.UI.UILabel arenaResultTitle = uIScreen.GetUINode("title_ArenaResult") as FC.UI.UILabel;
+		arenaResultTitle.SetData(global::StringUtil.GetString("pvp.result.BattleResults"));
 		// The menu and background go up before the screen is pushed. OnContinued repeats this,
 		// because a pushed state such as MainParty can replace the menu.
 		SetMenuAndBackground();
