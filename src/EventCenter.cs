@@ -205,48 +205,48 @@ public class EventItemDataLink : UIDataLink
 		{
 			return;
 		}
-		UINode uINode = this.m_rootNode.GetUINode("id_name");
-		UIHelper.SetData(uINode, this.m_itemInfo.name);
-		UINode uINode2 = this.m_rootNode.GetUINode("id_tex");
-		GameStateMiniGame.LoadImage("ArtOTA/EventCenter/" + this.m_itemInfo.img2, uINode2);
-		UINode uINode3 = this.m_rootNode.GetUINode("time_Icon");
-		UINode uINode4 = this.m_rootNode.GetUINode("id_Time");
+		UINode nameNode = this.m_rootNode.GetUINode("id_name");
+		UIHelper.SetData(nameNode, this.m_itemInfo.name);
+		UINode texNode = this.m_rootNode.GetUINode("id_tex");
+		GameStateMiniGame.LoadImage("ArtOTA/EventCenter/" + this.m_itemInfo.img2, texNode);
+		UINode timeIcon = this.m_rootNode.GetUINode("time_Icon");
+		UINode timeNode = this.m_rootNode.GetUINode("id_Time");
 		if (this.m_itemInfo.isAlways)
 		{
-			UIHelper.SetData(uINode4, string.Empty);
-			UIHelper.Visiable(uINode3, false);
+			UIHelper.SetData(timeNode, string.Empty);
+			UIHelper.Visiable(timeIcon, false);
 		}
 		else
 		{
-			UIHelper.Visiable(uINode3, true);
+			UIHelper.Visiable(timeIcon, true);
 			int downCount = this.m_itemInfo.downCount;
 			// Example: 90000 seconds gives 1 day, 01 hours and 00 minutes.
-			string text = downCount / 86400 + StringUtil.GetString("arena.listitem.downcount.day", new object[0]);
-			string text2 = this._getFormatString(downCount / 3600 % 24);
-			string text3 = this._getFormatString(downCount / 60 % 60);
+			string days = downCount / 86400 + StringUtil.GetString("arena.listitem.downcount.day", new object[0]);
+			string hours = this._getFormatString(downCount / 3600 % 24);
+			string minutes = this._getFormatString(downCount / 60 % 60);
 			// Shows the days for a day or more; otherwise hours and minutes are shown.
 			if (downCount / 86400 >= 1)
 			{
-				UIHelper.SetData(uINode4, text);
+				UIHelper.SetData(timeNode, days);
 			}
 			else
 			{
-				UIHelper.SetData(uINode4, string.Concat(new string[]
+				UIHelper.SetData(timeNode, string.Concat(new string[]
 				{
-					text2,
+					hours,
 					"H:",
-					text3,
+					minutes,
 					"M"
 				}));
 			}
 			// Red means less than one hour remains.
 			if (downCount / 3600 % 24 < 1 && downCount / 86400 < 1)
 			{
-				UIHelper.SetLabelColor(uINode4, "red");
+				UIHelper.SetLabelColor(timeNode, "red");
 			}
 			else
 			{
-				UIHelper.SetLabelColor(uINode4, "general");
+				UIHelper.SetLabelColor(timeNode, "general");
 			}
 		}
 		// Selects the preselected item on bind, so the detail view fills without a tap.
@@ -386,8 +386,8 @@ public class GameStateEventCenter : GameState
 			GameStateEventCenter.SelectID = (int)data;
 		}
 		UIScreen uIScreen = base.CreateScreen("eventCenter");
-		UINode uINode = uIScreen.GetUINode("Close_Btn");
-		UIEventListener.Get(uINode.gameObject).onClick = new UIEventListener.VoidDelegate(this.OnClose);
+		UINode closeBtn = uIScreen.GetUINode("Close_Btn");
+		UIEventListener.Get(closeBtn.gameObject).onClick = new UIEventListener.VoidDelegate(this.OnClose);
 		this.m_selectNode = uIScreen.GetUINode("item_Selected");
 		this.m_selectNode.gameObject.SetActive(false);
 		this.m_headNameNode = uIScreen.GetUINode("id_head_name");
@@ -396,14 +396,14 @@ public class GameStateEventCenter : GameState
 		this.m_rewardNode = uIScreen.GetUINode("rewardpanel");
 		this.m_rewardGrid = uIScreen.GetUINode("awardgrid");
 		this.m_contentPanel = (uIScreen.GetUINode("contentPanel") as UIPanel);
-		UINode uINode2 = uIScreen.GetUINode("goNowBtn");
-		UIEventListener.Get(uINode2.gameObject).onClick = new UIEventListener.VoidDelegate(this.OnGoNow);
-		UINode uINode3 = uIScreen.GetUINode("eventItemGrid");
-		UICustomListLink listLink = UICustomListLink.Link<EventItemDataLink>(uINode3, "EventCenterDataStore", "EventItems");
+		UINode goNowBtn = uIScreen.GetUINode("goNowBtn");
+		UIEventListener.Get(goNowBtn.gameObject).onClick = new UIEventListener.VoidDelegate(this.OnGoNow);
+		UINode eventItemGrid = uIScreen.GetUINode("eventItemGrid");
+		UICustomListLink listLink = UICustomListLink.Link<EventItemDataLink>(eventItemGrid, "EventCenterDataStore", "EventItems");
 		listLink.actions.On<EventItemInfo, UINode, string>("click_Event_Item", new FC.Action<EventItemInfo, UINode, string>(this.OnClickEventItem));
-		UIScreen uIScreen2 = base.CreateScreen("ScreenMask");
+		UIScreen mask = base.CreateScreen("ScreenMask");
 		// Both screens are pushed on layer 18, so OnLeave pops twice.
-		base.PushScreen(uIScreen2, 18);
+		base.PushScreen(mask, 18);
 		base.PushScreen(uIScreen, 18);
 	}
 	protected override void OnLeave()
