@@ -109,18 +109,18 @@ public class GameStateEnhanceCard : GameStateUpgradeBaseState
 		RegisterDataStore();
 		InitDataStore();
 		UIScreen screen = CreateScreen("enhanceCard");
-		UINode uINode = screen.GetUINode("CardList");
-		UICustomListLink uICustomListLink = UICustomListLink.Link<UIDataLinkPortrait>(uINode, "DataStoreSacrificeCards", "list");
-		uICustomListLink.actions.On<GameObject>("Event_OnClickCard", ShowCardDetail);
-		uICustomListLink.actions.On<GameObject>("Event_OnDragXStartCard", OnDragStartSacrificeCards);
-		uICustomListLink.actions.On<GameObject>("Event_OnDropXCard", OnDropSacrificeCards);
+		UINode cardList = screen.GetUINode("CardList");
+		UICustomListLink cardListLink = UICustomListLink.Link<UIDataLinkPortrait>(cardList, "DataStoreSacrificeCards", "list");
+		cardListLink.actions.On<GameObject>("Event_OnClickCard", ShowCardDetail);
+		cardListLink.actions.On<GameObject>("Event_OnDragXStartCard", OnDragStartSacrificeCards);
+		cardListLink.actions.On<GameObject>("Event_OnDropXCard", OnDropSacrificeCards);
 		UIScrollBar uIScrollBar = screen.GetUINode("uiCardListScrollBar") as UIScrollBar;
-		uIScrollBar.SetDocumentTarget(uINode);
-		UINode uINode2 = screen.GetUINode("EnhanceCard_SelectedCardList");
-		UICustomListLink uICustomListLink2 = UICustomListLink.Link<UIDataLinkPortrait>(uINode2, "DataStoreSelectedCards", "list");
-		uICustomListLink2.actions.On<GameObject>("Event_OnClickCard", ShowCardDetail);
-		uICustomListLink2.actions.On<GameObject>("Event_OnDragStartCard", OnDragStartSelectedCards);
-		uICustomListLink2.actions.On<GameObject>("Event_OnDropCard", OnDropSelectedCards);
+		uIScrollBar.SetDocumentTarget(cardList);
+		UINode selectedCardList = screen.GetUINode("EnhanceCard_SelectedCardList");
+		UICustomListLink selectedCardListLink = UICustomListLink.Link<UIDataLinkPortrait>(selectedCardList, "DataStoreSelectedCards", "list");
+		selectedCardListLink.actions.On<GameObject>("Event_OnClickCard", ShowCardDetail);
+		selectedCardListLink.actions.On<GameObject>("Event_OnDragStartCard", OnDragStartSelectedCards);
+		selectedCardListLink.actions.On<GameObject>("Event_OnDropCard", OnDropSelectedCards);
 		UILabel uILabel = screen.GetUINode("EnhanceCard_LvTip") as UILabel;
 		uILabel.SetData(StringUtil.GetString("upgrade.enhance.lv"));
 		UIGrid uIGrid = screen.GetUINode("cardBgGrid") as UIGrid;
@@ -327,29 +327,29 @@ public class GameStateEnhanceCard : GameStateUpgradeBaseState
 			return false;
 		}
 		JObject jObject = data as JObject;
-		DeckItemVO deckItemVO = null;
-		DeckItemVO deckItemVO2 = null;
+		DeckItemVO newCard = null;
+		DeckItemVO oldCard = null;
 		if (jObject.Property("newCard") != null)
 		{
-			JToken value;
-			if (!jObject.TryGetValue("newCard", out value))
+			JToken newCardData;
+			if (!jObject.TryGetValue("newCard", out newCardData))
 			{
 				return true;
 			}
-			deckItemVO = JSON.ParseObject<DeckItemVO>(value.ToString());
+			newCard = JSON.ParseObject<DeckItemVO>(newCardData.ToString());
 		}
 		if (jObject.Property("oldCard") != null)
 		{
-			JToken value2;
-			if (!jObject.TryGetValue("oldCard", out value2))
+			JToken oldCardData;
+			if (!jObject.TryGetValue("oldCard", out oldCardData))
 			{
 				return true;
 			}
-			deckItemVO2 = JSON.ParseObject<DeckItemVO>(value2.ToString());
+			oldCard = JSON.ParseObject<DeckItemVO>(oldCardData.ToString());
 		}
-		if (deckItemVO != null && deckItemVO2 != null)
+		if (newCard != null && oldCard != null)
 		{
-			GameStateEnhanceResult.EnhanceResultData enhanceResultData = new GameStateEnhanceResult.EnhanceResultData(deckItemVO, deckItemVO2);
+			GameStateEnhanceResult.EnhanceResultData enhanceResultData = new GameStateEnhanceResult.EnhanceResultData(newCard, oldCard);
 			// Counted before leaving, while selectedCards still holds the sacrifices sent.
 			enhanceResultData.selectedCardsCount = selectedCards.list.Count;
 			GameState.GotoState("enhanceAnimation", enhanceResultData, false);
@@ -427,16 +427,16 @@ public class GameStateEnhanceCard : GameStateUpgradeBaseState
 				{
 					if (selectedCards.list.Count >= 8)
 					{
-						string text2 = StringUtil.GetString("deck.editTip.full");
-						ConfirmDialogeData param2 = new ConfirmDialogeData(text2, string.Empty, ConfirmDialogeData.ButtonFlag.OK);
-						GameState.PushState("confirmDialoge", param2);
+						string text = StringUtil.GetString("deck.editTip.full");
+						ConfirmDialogeData param = new ConfirmDialogeData(text, string.Empty, ConfirmDialogeData.ButtonFlag.OK);
+						GameState.PushState("confirmDialoge", param);
 						return eSelectCardResult.deckFull;
 					}
 					if (!GDSUtil.gds_CanEnhanced(baseCard, selectedCards.list))
 					{
-						string text3 = StringUtil.GetString("enhance.level.max");
-						ConfirmDialogeData param3 = new ConfirmDialogeData(text3, string.Empty, ConfirmDialogeData.ButtonFlag.OK);
-						GameState.PushState("confirmDialoge", param3);
+						string text = StringUtil.GetString("enhance.level.max");
+						ConfirmDialogeData param = new ConfirmDialogeData(text, string.Empty, ConfirmDialogeData.ButtonFlag.OK);
+						GameState.PushState("confirmDialoge", param);
 						return eSelectCardResult.maxLevel;
 					}
 				}
