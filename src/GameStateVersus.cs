@@ -232,27 +232,27 @@ public class GameStateVersus : global::FC.State.GameState
 		if (oData.Property("self") != null)
 		{
 			UIDataLinkFigure.LinkScale(selfFigure, "DataStoreVersus", "self.hero");
-			Newtonsoft.Json.Linq.JObject oData2 = oData["self"] as Newtonsoft.Json.Linq.JObject;
-			Newtonsoft.Json.Linq.JObject oData3 = oData.SelectToken("self.hero") as Newtonsoft.Json.Linq.JObject;
+			Newtonsoft.Json.Linq.JObject self = oData["self"] as Newtonsoft.Json.Linq.JObject;
+			Newtonsoft.Json.Linq.JObject selfHero = oData.SelectToken("self.hero") as Newtonsoft.Json.Linq.JObject;
 			if (selfName != null)
 			{
 				selfName.SetData(global::PlayerInfoUtil.name);
 			}
 			if (selfHPNum != null)
 			{
-				selfHPNum.SetData(oData3.Value<int>("HP"));
+				selfHPNum.SetData(selfHero.Value<int>("HP"));
 			}
 			if (selfATK != null)
 			{
-				selfATK.SetData(oData3.Value<int>("ATK"));
+				selfATK.SetData(selfHero.Value<int>("ATK"));
 			}
 			if (selfLevel != null)
 			{
-				selfLevel.SetData(oData3.Value<int>("level"));
+				selfLevel.SetData(selfHero.Value<int>("level"));
 			}
 			if (selfRank != null)
 			{
-				(selfRank as global::FC.UI.UIReference).refObject.SetData(oData2.Value<string>("deckRank").ToLower());
+				(selfRank as global::FC.UI.UIReference).refObject.SetData(self.Value<string>("deckRank").ToLower());
 			}
 			for (int i = 0; i < selfCombos.Count; i++)
 			{
@@ -260,9 +260,9 @@ public class GameStateVersus : global::FC.State.GameState
 				// entries.
 				selfCombos[i].SetData(0);
 			}
-			if (oData2.Property("combos") != null)
+			if (self.Property("combos") != null)
 			{
-				Newtonsoft.Json.Linq.JArray jArray = oData2["combos"] as Newtonsoft.Json.Linq.JArray;
+				Newtonsoft.Json.Linq.JArray jArray = self["combos"] as Newtonsoft.Json.Linq.JArray;
 				for (int j = 0; j < jArray.Count; j++)
 				{
 					UIDataLinkBattleComboList.Link<ComboItemDatalink>(selfCombos[j], "DataStoreVersus", "self.combos[" + j + "]");
@@ -304,8 +304,8 @@ public class GameStateVersus : global::FC.State.GameState
 			return;
 		}
 		UIDataLinkFigure.LinkScale(enemyFigure, "DataStoreVersus", enemyType + ".hero");
-		Newtonsoft.Json.Linq.JObject jObject = oData[enemyType] as Newtonsoft.Json.Linq.JObject;
-		Newtonsoft.Json.Linq.JObject jObject2 = oData.SelectToken(enemyType + ".hero") as Newtonsoft.Json.Linq.JObject;
+		Newtonsoft.Json.Linq.JObject enemy = oData[enemyType] as Newtonsoft.Json.Linq.JObject;
+		Newtonsoft.Json.Linq.JObject enemyHero = oData.SelectToken(enemyType + ".hero") as Newtonsoft.Json.Linq.JObject;
 		if (enemyName != null)
 		{
 			switch (enemyType)
@@ -315,30 +315,28 @@ public class GameStateVersus : global::FC.State.GameState
 			{
 				// Bosses take a localized name from bossId; other enemies use the name field, or
 				// the card name of the hero id when there is none.
-				string value = global::StringUtil.GetString("boss.name." + jObject["bossId"]);
-				enemyName.SetData(value);
+				enemyName.SetData(global::StringUtil.GetString("boss.name." + enemy["bossId"]));
 				break;
 			}
 			default:
-				if (jObject["name"] != null)
+				if (enemy["name"] != null)
 				{
-					enemyName.SetData(jObject["name"]);
+					enemyName.SetData(enemy["name"]);
 					break;
 				}
 				{
-					string value2 = global::StringUtil.GetString("card.name." + jObject2["id"]);
-					enemyName.SetData(value2);
+					enemyName.SetData(global::StringUtil.GetString("card.name." + enemyHero["id"]));
 					break;
 				}
 			}
 		}
 		if (enemyHPNum != null)
 		{
-			enemyHPNum.SetData(jObject2.Value<int>("HP"));
+			enemyHPNum.SetData(enemyHero.Value<int>("HP"));
 		}
 		if (enemyATK != null)
 		{
-			enemyATK.SetData(jObject2.Value<int>("ATK"));
+			enemyATK.SetData(enemyHero.Value<int>("ATK"));
 		}
 		if (enemyRank != null)
 		{
@@ -349,7 +347,7 @@ public class GameStateVersus : global::FC.State.GameState
 				enemyRank.gameObject.SetActive(false);
 				break;
 			default:
-				(enemyRank as global::FC.UI.UIReference).refObject.SetData(jObject.Value<string>("deckRank").ToLower());
+				(enemyRank as global::FC.UI.UIReference).refObject.SetData(enemy.Value<string>("deckRank").ToLower());
 				break;
 			}
 		}
@@ -359,10 +357,10 @@ public class GameStateVersus : global::FC.State.GameState
 			{
 			case "normalBoss":
 			case "guildBoss":
-				enemyLevel.SetData(jObject["level"]);
+				enemyLevel.SetData(enemy["level"]);
 				break;
 			default:
-				enemyLevel.SetData(jObject2.Value<int>("level"));
+				enemyLevel.SetData(enemyHero.Value<int>("level"));
 				break;
 			}
 		}
@@ -375,9 +373,8 @@ public class GameStateVersus : global::FC.State.GameState
 			{
 				// The countdown is shown only when downCountInt is positive. The text comes from
 				// the separate downCount field.
-				int value3 = jObject.Value<int>("downCountInt");
-				countdownPanel.gameObject.SetActive(value3 > 0);
-				countdownTime.SetData(jObject["downCount"]);
+				countdownPanel.gameObject.SetActive(enemy.Value<int>("downCountInt") > 0);
+				countdownTime.SetData(enemy["downCount"]);
 				break;
 			}
 			default:
@@ -389,11 +386,11 @@ public class GameStateVersus : global::FC.State.GameState
 		{
 			enemyCombos[i].SetData(0);
 		}
-		if (!(jObject.Property("combos") != null))
+		if (!(enemy.Property("combos") != null))
 		{
 			return;
 		}
-		Newtonsoft.Json.Linq.JArray jArray = jObject["combos"] as Newtonsoft.Json.Linq.JArray;
+		Newtonsoft.Json.Linq.JArray jArray = enemy["combos"] as Newtonsoft.Json.Linq.JArray;
 		for (int j = 0; j < jArray.Count; j++)
 		{
 			UIDataLinkBattleComboList.Link<ComboItemDatalink>(enemyCombos[j], "DataStoreVersus", enemyType + ".combos[" + j + "]");
@@ -505,14 +502,14 @@ public class GameStateVersus : global::FC.State.GameState
 	private bool CheckBP()
 	{
 		Newtonsoft.Json.Linq.JObject jObject = global::FC.State.GameState.GetDataStore("DataStoreVersus").GetValue(string.Empty) as Newtonsoft.Json.Linq.JObject;
-		int value = jObject.Value<int>("costLimit");
-		if (value > 0)
+		int costLimit = jObject.Value<int>("costLimit");
+		if (costLimit > 0)
 		{
-			return global::PlayerInfoUtil.curRealTimeBP >= global::UnityEngine.Mathf.Min(value, global::PlayerInfoUtil.totalCost);
+			return global::PlayerInfoUtil.curRealTimeBP >= global::UnityEngine.Mathf.Min(costLimit, global::PlayerInfoUtil.totalCost);
 		}
 		// Later guild boss waves, those with index above 1, skip the BP requirement.
-		int value2 = global::FC.Util.ParseInt(jObject.SelectToken("guildBoss.waveIndex"));
-		if (value2 > 1)
+		int waveIndex = global::FC.Util.ParseInt(jObject.SelectToken("guildBoss.waveIndex"));
+		if (waveIndex > 1)
 		{
 			return true;
 		}
@@ -524,13 +521,13 @@ public class GameStateVersus : global::FC.State.GameState
 		Newtonsoft.Json.Linq.JObject jObject = global::FC.State.GameState.GetDataStore("DataStoreVersus").GetValue(string.Empty) as Newtonsoft.Json.Linq.JObject;
 		if (jObject.Property("normalBoss") != null)
 		{
-			Newtonsoft.Json.Linq.JObject jsonObj = jObject["normalBoss"] as Newtonsoft.Json.Linq.JObject;
-			GameStateBattle.BattlePVE(global::FC.Util.ParseInt(jsonObj["battleId"]), battleMsgName);
+			Newtonsoft.Json.Linq.JObject normalBoss = jObject["normalBoss"] as Newtonsoft.Json.Linq.JObject;
+			GameStateBattle.BattlePVE(global::FC.Util.ParseInt(normalBoss["battleId"]), battleMsgName);
 		}
 		else if (jObject.Property("npcBoss") != null)
 		{
-			Newtonsoft.Json.Linq.JObject jsonObj2 = jObject["npcBoss"] as Newtonsoft.Json.Linq.JObject;
-			GameStateBattle.BattlePVE(global::FC.Util.ParseInt(jsonObj2["battleId"]), battleMsgName);
+			Newtonsoft.Json.Linq.JObject npcBoss = jObject["npcBoss"] as Newtonsoft.Json.Linq.JObject;
+			GameStateBattle.BattlePVE(global::FC.Util.ParseInt(npcBoss["battleId"]), battleMsgName);
 		}
 		else if (jObject.Property("player") != null)
 		{
@@ -542,8 +539,8 @@ public class GameStateVersus : global::FC.State.GameState
 		}
 		else if (jObject.Property("guildBoss") != null)
 		{
-			Newtonsoft.Json.Linq.JObject jsonObj3 = jObject["guildBoss"] as Newtonsoft.Json.Linq.JObject;
-			GameStateBattle.BattlePVE(global::FC.Util.ParseInt(jsonObj3["battleId"]), battleMsgName);
+			Newtonsoft.Json.Linq.JObject guildBoss = jObject["guildBoss"] as Newtonsoft.Json.Linq.JObject;
+			GameStateBattle.BattlePVE(global::FC.Util.ParseInt(guildBoss["battleId"]), battleMsgName);
 		}
 		else if (jObject.Property("cityPlayer") != null)
 		{
@@ -588,34 +585,34 @@ public class GameStateVersus : global::FC.State.GameState
 		global::FC.Debug.Log("Loading versus scene ok");
 		// z maps aspect ratios from 4:3 to 16:9 onto 0 to 1. The 0.444 range is 16/9 - 4/3. A 16:9
 		// screen gives z = 1, which spreads the two stones further apart.
-		float num = (float)UnityEngine.Screen.width / (float)UnityEngine.Screen.height;
+		float aspect = (float)UnityEngine.Screen.width / (float)UnityEngine.Screen.height;
 		float x = 0.6f;
-		float z = global::UnityEngine.Mathf.Lerp(0f, 1f, (num - 1.3333334f) / 0.44444442f);
-		UnityEngine.GameObject gameObject = global::FC.Assets.Load<UnityEngine.GameObject>("Art/UI/Combat/VersusStone");
-		if (gameObject != null)
+		float z = global::UnityEngine.Mathf.Lerp(0f, 1f, (aspect - 1.3333334f) / 0.44444442f);
+		UnityEngine.GameObject stonePrefab = global::FC.Assets.Load<UnityEngine.GameObject>("Art/UI/Combat/VersusStone");
+		if (stonePrefab != null)
 		{
-			UnityEngine.GameObject gameObject2 = UnityEngine.Object.Instantiate(gameObject) as UnityEngine.GameObject;
-			global::FC.Util.Parent(sc.gameObject, gameObject2);
-			gameObject2.transform.localPosition = new UnityEngine.Vector3(-2.25f, 7.3f, 1.6f + x + z);
-			gameObject2.transform.localEulerAngles = new UnityEngine.Vector3(0f, 60f, 0f);
-			UnityEngine.GameObject @object = global::FC.Util.GetObject(gameObject2, "panel");
-			global::FC.UI.UINode component = @object.GetComponent<global::FC.UI.UINode>();
-			selfName = component.GetUINode("ID_Name");
-			selfHPNum = component.GetUINode("ID_HP");
-			selfATK = component.GetUINode("ID_ATK");
-			selfLevel = component.GetUINode("ID_Level");
-			selfRank = component.GetUINode("ID_Rank");
-			UnityEngine.GameObject gameObject3 = UnityEngine.Object.Instantiate(gameObject) as UnityEngine.GameObject;
-			global::FC.Util.Parent(sc.gameObject, gameObject3);
-			gameObject3.transform.localPosition = new UnityEngine.Vector3(-2.25f, 7.3f, -1.6f + x - z);
-			gameObject3.transform.localEulerAngles = new UnityEngine.Vector3(0f, 120f, 0f);
-			UnityEngine.GameObject object2 = global::FC.Util.GetObject(gameObject3, "panel");
-			global::FC.UI.UINode component2 = object2.GetComponent<global::FC.UI.UINode>();
-			enemyName = component2.GetUINode("ID_Name");
-			enemyHPNum = component2.GetUINode("ID_HP");
-			enemyATK = component2.GetUINode("ID_ATK");
-			enemyLevel = component2.GetUINode("ID_Level");
-			enemyRank = component2.GetUINode("ID_Rank");
+			UnityEngine.GameObject selfStone = UnityEngine.Object.Instantiate(stonePrefab) as UnityEngine.GameObject;
+			global::FC.Util.Parent(sc.gameObject, selfStone);
+			selfStone.transform.localPosition = new UnityEngine.Vector3(-2.25f, 7.3f, 1.6f + x + z);
+			selfStone.transform.localEulerAngles = new UnityEngine.Vector3(0f, 60f, 0f);
+			UnityEngine.GameObject selfPanel = global::FC.Util.GetObject(selfStone, "panel");
+			global::FC.UI.UINode selfNode = selfPanel.GetComponent<global::FC.UI.UINode>();
+			selfName = selfNode.GetUINode("ID_Name");
+			selfHPNum = selfNode.GetUINode("ID_HP");
+			selfATK = selfNode.GetUINode("ID_ATK");
+			selfLevel = selfNode.GetUINode("ID_Level");
+			selfRank = selfNode.GetUINode("ID_Rank");
+			UnityEngine.GameObject enemyStone = UnityEngine.Object.Instantiate(stonePrefab) as UnityEngine.GameObject;
+			global::FC.Util.Parent(sc.gameObject, enemyStone);
+			enemyStone.transform.localPosition = new UnityEngine.Vector3(-2.25f, 7.3f, -1.6f + x - z);
+			enemyStone.transform.localEulerAngles = new UnityEngine.Vector3(0f, 120f, 0f);
+			UnityEngine.GameObject enemyPanel = global::FC.Util.GetObject(enemyStone, "panel");
+			global::FC.UI.UINode enemyNode = enemyPanel.GetComponent<global::FC.UI.UINode>();
+			enemyName = enemyNode.GetUINode("ID_Name");
+			enemyHPNum = enemyNode.GetUINode("ID_HP");
+			enemyATK = enemyNode.GetUINode("ID_ATK");
+			enemyLevel = enemyNode.GetUINode("ID_Level");
+			enemyRank = enemyNode.GetUINode("ID_Rank");
 			// The stat nodes exist now, so the stored data is applied again to fill them.
 			UpdateInfo();
 			global::FC.Coroutines.SetTimeout(PlayStoneSFX, 350);
