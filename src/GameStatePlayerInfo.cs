@@ -333,7 +333,6 @@ class GameStatePlayerInfo: GameState {
 		UINode prLabelNode = root.GetUINode("RankValue");
 		UINode gameNode = root.GetUINode("GuildName");
 
-		//new node for SPU-9711
 		UINode apBarNode = root.GetUINode("apBar_apTex");
 		UINode bpBarNode = root.GetUINode("bpBar_BpTex");
 		UINode apValueNode1 = root.GetUINode("ApValue");
@@ -494,7 +493,6 @@ class GameStatePlayerInfo: GameState {
 			apbpNode.gameObject.SetActive(true);
 			apbpNode = root.GetUINode("MailAndBlock");
 			apbpNode.gameObject.SetActive(false);
-			//new node for SPU-9711
 			apbpNode = root.GetUINode("ApBpBar");
 			apbpNode.gameObject.SetActive(true);
 			ChromeApBpDataLink.Link(apbpNode, "playerinfo", string.Empty, false);
