@@ -53,12 +53,12 @@ class GameStateGuildAddGold : GameState
 		descTip.SetData(desc);
 
 		UINode closeBtnNode = screen.GetUINode("CloseBtn");
-		var click1= UIEventListener.Get(closeBtnNode.gameObject);
-		click1.onClick = OnClickCloseBtn;
+		var closeListener = UIEventListener.Get(closeBtnNode.gameObject);
+		closeListener.onClick = OnClickCloseBtn;
 
 		UINode addBtnNode = screen.GetUINode("AddGoldBtn");
-		var click2 = UIEventListener.Get(addBtnNode.gameObject);
-		click2.onClick = OnAddGold;
+		var addListener = UIEventListener.Get(addBtnNode.gameObject);
+		addListener.onClick = OnAddGold;
 
 		// The mask is pushed before the dialog so it sits underneath it.
 		ShowMask(true);

@@ -289,12 +289,12 @@ public class GameStateMenu : GameState
 
     private void ProcessBuyGemsBtn(UIScreen screen, MenuData data)
     {
-        UINode node1 = screen.GetUINode("CurGems");
-        UIGeneralNodeLink.Link(node1, "playerinfo", "gems");
+        UINode curGems = screen.GetUINode("CurGems");
+        UIGeneralNodeLink.Link(curGems, "playerinfo", "gems");
         
-        UINode node2 = screen.GetUINode( "BuyGems");
-        node2.gameObject.SetActive(data != null && data.bShowBuyGems);
-        UIEventListener eventListener = UIEventListener.Get( node2.gameObject);
+        UINode buyGems = screen.GetUINode( "BuyGems");
+        buyGems.gameObject.SetActive(data != null && data.bShowBuyGems);
+        UIEventListener eventListener = UIEventListener.Get( buyGems.gameObject);
         eventListener.onClick = OnBuyGems;
     }
 

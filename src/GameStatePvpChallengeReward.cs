@@ -276,8 +276,8 @@ public class GameStateTournamentReward : GameState
 
     void OnClickTab(GameObject obj)
     {
-		UINode node2 = obj.GetComponent<UINode>();
-		SelectTab(node2.id, true);
+		UINode tab = obj.GetComponent<UINode>();
+		SelectTab(tab.id, true);
     }
 
     protected override void OnLeave()
