@@ -68,10 +68,7 @@ public class ChatTests
     /// <summary>The default player with the login reply's chat port set to the relay's, logged in at the game and the relay.</summary>
     private static GameRun ChatGame(ChatRelay relay)
     {
-        string dir = Directory.CreateTempSubdirectory("chat").FullName;
-        string login = File.ReadAllText(Path.Combine(HttpStandIn.DefaultRepliesDir, "login.json"));
-        File.WriteAllText(Path.Combine(dir, "login.json"), login.Replace("\"port\": 8081", "\"port\": " + relay.Port));
-        GameRun game = new GameRun(dir);
+        GameRun game = new GameRun(GameRun.RepliesWith("login.json", "\"port\": 8081", "\"port\": " + relay.Port));
         game.LogIn();
         game.RunUntil(() => Logins(relay) == 1);
         return game;

@@ -126,6 +126,14 @@ public sealed class GameRun : IDisposable
         LoadScene();
     }
 
+    /// <summary>A reply folder for a run: the stand-in's default reply of that file with one text replaced.</summary>
+    public static string RepliesWith(string file, string oldText, string newText)
+    {
+        string dir = Directory.CreateTempSubdirectory("replies").FullName;
+        File.WriteAllText(Path.Combine(dir, file), File.ReadAllText(Path.Combine(HttpStandIn.DefaultRepliesDir, file)).Replace(oldText, newText));
+        return dir;
+    }
+
     /// <summary>From the program's start through server select and login to home.</summary>
     public void LogIn()
     {

@@ -186,9 +186,7 @@ public class GuildTests
             Assert.Equal("promote", Sprite("mem_action2"));
             Assert.DoesNotContain("actionBar_item5", Shown);
         }
-        string member = Directory.CreateTempSubdirectory("member").FullName;
-        File.WriteAllText(Path.Combine(member, "getGuild.json"),
-            File.ReadAllText(Path.Combine(HttpStandIn.DefaultRepliesDir, "getGuild.json")).Replace("\"memberType\": 1", "\"memberType\": 4"));
+        string member = GameRun.RepliesWith("getGuild.json", "\"memberType\": 1", "\"memberType\": 4");
         using (GameRun game = new GameRun(member))
         {
             OpenGuild(game, "[GuildMain]");
@@ -224,10 +222,7 @@ public class GuildTests
     [Fact]
     public void ACrestWithOnlyANewColourIsSaved()
     {
-        string white = Directory.CreateTempSubdirectory("white").FullName;
-        File.WriteAllText(Path.Combine(white, "getGuild.json"),
-            File.ReadAllText(Path.Combine(HttpStandIn.DefaultRepliesDir, "getGuild.json")).Replace("\"crestBaseColor\": 1", "\"crestBaseColor\": 2"));
-        using (GameRun game = new GameRun(white))
+        using (GameRun game = new GameRun(GameRun.RepliesWith("getGuild.json", "\"crestBaseColor\": 1", "\"crestBaseColor\": 2")))
         {
             OpenGuild(game, "[GuildMain]");
             Touch(game, "mp_editCrestBtn", "[GuildEditCrest]");

@@ -1,5 +1,3 @@
-using System.IO;
-using GameServer;
 using Xunit;
 
 /// <summary>
@@ -38,10 +36,7 @@ public class InventoryTests
     [Fact]
     public void ACountAboveTheStackSizeShowsFullStacksAndThenTheRest()
     {
-        string dir = Directory.CreateTempSubdirectory("inventory").FullName;
-        File.WriteAllText(Path.Combine(dir, "getPrivateInventory.json"),
-            File.ReadAllText(Path.Combine(HttpStandIn.DefaultRepliesDir, "getPrivateInventory.json")).Replace("\"subType\": 1, \"count\": 2", "\"subType\": 1, \"count\": 25"));
-        using (GameRun game = new GameRun(dir))
+        using (GameRun game = new GameRun(GameRun.RepliesWith("getPrivateInventory.json", "\"subType\": 1, \"count\": 2", "\"subType\": 1, \"count\": 25")))
         {
             game.LogIn();
             game.Click("Menu_List[5]");
