@@ -360,7 +360,6 @@ public class CommonItemDataLink : UIDataLink
             {
                 mSpriteGroup.gameObject.SetActive(true);
                 mOTATexture.gameObject.SetActive(false);
-                mSpriteGroup.atlasName = "Item";
                 mSpriteGroup.spriteName = result.ToString();
             }
             else
