@@ -2248,6 +2248,7 @@ internal class GameStateGuildMain : GameState
             // InitLeaderBoardUI.
             req.AddData("orderBy", curSortProperty.property);
             req.AddData("tournamentId", curSortProperty.id);
+            req.AddData("sortDesc", sortDesc);
             GameState.SendRequest(req);
         }
     }
