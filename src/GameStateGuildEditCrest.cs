@@ -563,30 +563,27 @@ class GameStateGuildEditCrest : GameState
 
     void onClickRandomBtn(GameObject obj)
     {
-        // The list index is passed as an id, which assumes ids run from 0 in list order.
+        // Each pick is a random entry of its list (Range with ints excludes the maximum), and the
+        // entry's own id is selected.
         int maxNum = shapeList.list.Count;
-        // Range with ints excludes the maximum, so Range(0, count - 1) never picks the last item;
-        // with 5 shapes it yields 0 to 3.
-        int idx = UnityEngine.Random.Range(0, maxNum - 1);
+        int idx = shapeList.list[UnityEngine.Random.Range(0, maxNum)].shapeInfo.CrestShapeID;
         OnSelectShape(idx);
 
         maxNum = styleList.list.Count;
-        idx = UnityEngine.Random.Range(0, maxNum - 1);
+        idx = styleList.list[UnityEngine.Random.Range(0, maxNum)].styleInfo.CrestStyleID;
         OnSelectStyle(idx);
 
         maxNum = emblemList.list.Count;
-        // Emblem and colour picks start at 1, so index 0 is never chosen.
-        idx = UnityEngine.Random.Range(1, maxNum - 1);
+        idx = emblemList.list[UnityEngine.Random.Range(0, maxNum)].emblemInfo.CrestEmblemID;
         OnSelectEmblem(idx);
 
         maxNum = bColorList.list.Count;
-        idx = UnityEngine.Random.Range(1, maxNum - 1);
-        // The colour id comes from the list index, not from the stored colour entry.
+        idx = bColorList.list[UnityEngine.Random.Range(0, maxNum)].CrestColorID;
         Color color = GuildCrestUtil.GetColorByCrestID(idx);
         OnSelectBaseColor(idx, color);
 
         maxNum = pColorList.list.Count;
-        idx = UnityEngine.Random.Range(1, maxNum - 1);
+        idx = pColorList.list[UnityEngine.Random.Range(0, maxNum)].CrestColorID;
         color = GuildCrestUtil.GetColorByCrestID(idx);
         OnSelectPrimaryColor(idx, color);
     }

@@ -103,6 +103,9 @@ public class GuildTests
             Assert.Contains("guild.feeds.create", Shown);
             Touch(game, "MembersBtn", "PlayerName: \"Bran\"");
             Touch(game, "LeaderBtn", "name: \"Red Hawks\"");
+            Assert.Equal("true", Sent(game, "lookupGuild1", "sortDesc"));
+            Touch(game, "lp_asc", "name: \"Red Hawks\"");
+            Assert.Equal("false", Sent(game, "lookupGuild1", "sortDesc"));
             Touch(game, "LeaderBoardItemList[1]", "[OtherGuildInfo]");
 
             Assert.Equal("502", Sent(game, "getOtherGuild", "guildId"));
@@ -233,6 +236,24 @@ public class GuildTests
 
             game.RunUntil(() => game.server.Requests.Any(r => r.Id == "editCrest"), 5);
             Assert.Equal("1", Sent(game, "editCrest", "crestBaseColor"));
+        }
+    }
+
+    [Fact]
+    public void ARandomCrestTakesTheIdsOfEntriesInEachList()
+    {
+        string owned = GameRun.RepliesWith("getGuild.json", "\"crestEmblem\": 1,\n          \"crestComponets\": {\"1\": [2]}",
+            "\"crestEmblem\": 3,\n          \"crestComponets\": {\"1\": [2], \"3\": [2]}");
+        using (GameRun game = new GameRun(owned))
+        {
+            OpenGuild(game, "[GuildMain]");
+            Touch(game, "mp_editCrestBtn", "[GuildEditCrest]");
+            game.Click("RandomBtn");
+            game.Click("SaveBtn");
+
+            game.RunUntil(() => game.server.Requests.Any(r => r.Id == "editCrest"), 5);
+            Assert.Equal("1", Sent(game, "editCrest", "crestStyleId"));
+            Assert.Equal("2", Sent(game, "editCrest", "crestPrimaryColor"));
         }
     }
 
