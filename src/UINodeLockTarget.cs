@@ -136,9 +136,6 @@ public class UINodeLockTarget : MonoBehaviour
         if (hightlightNode == null)
         {
             hightlightNode = targetNode_;
-            // The layer is recorded from the target itself, before walking up highlightParent
-            // levels, yet it is later restored on the ancestor.
-            originLayer = hightlightNode.layer;
             if (null != hightlightNode)
             {
                 for (int i = 0; i < highlightParent; ++i)
@@ -146,6 +143,9 @@ public class UINodeLockTarget : MonoBehaviour
                     hightlightNode = hightlightNode.parent;
                 }
             }
+            // The layer is recorded from the highlighted node, highlightParent levels up, which
+            // is the node it is restored on.
+            originLayer = hightlightNode.layer;
         }
 
         if (hightlightNode.frameLayer != (selfNode_.frameLayer - 10))
