@@ -47,12 +47,11 @@ public class GoogleGameCenter : GameCenterBase, IActionHandler
 		switch(type) {
 		case "ac_state_changed": {
 			int code=(int)data;
-				// State 3 clears the pending flag and any error; state 1 counts as a failure only
-				// while a sign-in started here is pending.
+				// State 3 clears any error and leaves the pending flag for Update to report; state 1
+				// counts as a failure only while a sign-in started here is pending.
 				if(code == 3) {
 					KDebug.Log("GoogleService.AC_STATE_CHANGED connect success!");
 					bConnectError = false;
-					bStarted = false;
 				} else if(code == 1 && bStarted) {
 					KDebug.Log ("Google service disconnected!");
 					bStarted = false;
@@ -64,7 +63,6 @@ public class GoogleGameCenter : GameCenterBase, IActionHandler
 				if(success) {
 					KDebug.Log("GoogleService.AC_STATE_CHANGED connect success!");
 					bConnectError = false;
-					bStarted = false;
 					// A successful sign-in clears the stored auto sign-in failure marker.
 					PlayerPrefs.SetInt ("GPlusAutoFailed", 0);
 				} else if(bStarted) {
@@ -149,11 +147,12 @@ public class GoogleGameCenter : GameCenterBase, IActionHandler
 			return;
 		}
 		
-		// Reports authentication once per pending sign-in; losing authentication re-arms it for
-		// the next one.
+		// Reports authentication once per pending sign-in, which it ends; losing authentication
+		// re-arms it for the next one.
 		if (bStarted && IsAuthenticated () && !bProcessedAuth)
 		{
 			bProcessedAuth = true;
+			bStarted = false;
 			ProcessAuthentication (true);
 			KDebug.Log ("ProcessAuthentication!");
 		} else if(!IsAuthenticated()) {
